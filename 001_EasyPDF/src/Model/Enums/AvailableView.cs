@@ -1,0 +1,14 @@
+namespace EasyPDF.Model.Enums
+{
+    public enum AvailableView
+    {
+        /// <summary>
+        /// Not a real view but a request to go back.
+        /// </summary>
+        Previous,
+        Start,
+        Main,
+        Settings,
+        Developer
+    }
+}
