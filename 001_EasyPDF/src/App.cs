@@ -23,6 +23,8 @@ namespace EasyPDF
 
         private IContainer _diContainer;
 
+        internal static IContainer Container => ((App)Current)._diContainer;
+
         protected override AppInformation CreateAppInformation()
         {
             return EvaluateCompilerFeatureFlags(AppInformationFactory.Create(EasyPDF.Properties.Settings.Default.Properties));
@@ -30,6 +32,7 @@ namespace EasyPDF
 
         protected override Window CreateMainWindow()
         {
+            _diContainer = Bootstrapper.BuildContainer(AppInformation);
             return new EasyPDF.View.Windows.MainWindow();
         }
 

@@ -1,0 +1,8 @@
+namespace AlbeLix.Models
+{
+    public enum Purpose
+    {
+        Evaluation,
+        Professional
+    }
+}
