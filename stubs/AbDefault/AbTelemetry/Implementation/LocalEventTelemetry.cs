@@ -1,0 +1,31 @@
+// Stand-in for the maker's application framework (AbTelemetry): one event recorded on this
+// machine. Touches no WPF type.
+using System;
+
+namespace AbTelemetry.Implementation
+{
+    public class LocalEventTelemetry
+    {
+        public DateTime Time { get; }
+        public string Category { get; }
+        public string Action { get; }
+        public string Label { get; }
+        public double Value { get; }
+        public bool NonInteractive { get; }
+
+        public LocalEventTelemetry(DateTime time, string category, string action, string label, double value, bool nonInteractive)
+        {
+            Time = time;
+            Category = category;
+            Action = action;
+            Label = label;
+            Value = value;
+            NonInteractive = nonInteractive;
+        }
+
+        public override string ToString()
+        {
+            return $"{Category} : {Action} : {Label}={Value}{(NonInteractive ? " (non-interactive)" : "")}";
+        }
+    }
+}
