@@ -3,7 +3,6 @@ using System.IO;
 using System.Windows;
 using AlbeLix.Factories;
 using AlbeLix.Models;
-using AlbeLix.Utilities;
 using AbDefault;
 using AbLog;
 using AbLog.Commons;

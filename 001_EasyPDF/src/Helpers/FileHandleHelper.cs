@@ -14,7 +14,7 @@ namespace EasyPDF.Helpers
         /// </summary>
         /// <param name="fileInfo">file info of the file to check</param>
         /// <returns><c>true</c> if it was possible to access the file exlusively, <c>false</c> otherwise</returns>
-        public static bool CanGetExclusiveHandle(FileInfo fileInfo)
+        public static bool CanGetExclusiveHandle(this FileInfo fileInfo)
         {
             // Any failure, such as a missing file, a file in use or no rights, is reported as "not
             // exclusive".

@@ -39,7 +39,7 @@ namespace EasyPDF.Helpers
                 var bmp = pageRenderer.RenderPageForExport(document.File.FullName, pageIndex, 96, document);
 
                 // Rotate if required
-                int rot = document.Pages[pageIndex].Rotation;
+                int rot = page.Rotation;
                 if (rot != 0)
                 {
                     bmp = new TransformedBitmap(bmp, new RotateTransform(rot));

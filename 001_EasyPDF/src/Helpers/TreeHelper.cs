@@ -11,7 +11,7 @@ namespace EasyPDF.Helpers
         /// Walks up the logical tree while the parent is also a T; stops at the first ancestor of
         /// another type or at the top, so a lone element returns itself.
         /// </summary>
-        public static T GetLogicalRoot<T>(T current) where T : DependencyObject
+        public static T GetLogicalRoot<T>(this T current) where T : DependencyObject
         {
             if (LogicalTreeHelper.GetParent(current) is T parent)
             {
@@ -21,7 +21,7 @@ namespace EasyPDF.Helpers
             return current;
         }
 
-        public static List<T> FindVisualChildren<T>(DependencyObject obj) where T : DependencyObject
+        public static List<T> FindVisualChildren<T>(this DependencyObject obj) where T : DependencyObject
         {
             var matches = new List<T>();
 

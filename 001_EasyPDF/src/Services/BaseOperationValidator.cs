@@ -36,7 +36,7 @@ namespace EasyPDF.Services
             //BASE VALIDATOR allows all operations except import of dupes
             bool allowed = true;
             abortBatch = false;
-            if (operation == Operation.Import)
+            if (operation == Operation.ImportDocument)
             {
                 Log?.Info("Validating import operation...");
                 // Import passes the full file path as data; another type throws on the cast.

@@ -71,7 +71,7 @@ namespace EasyPDF.Services
                 catch (Exception ex2)
                 {
                     _log?.Warn("Error loading pages from proxy document w/PDFSharp. Falling back to PDFiumSharpDocumentLoader...", ex2);
-                    _telemetryDataCollector?.RecordEvent("document", "import.pdfsharpfail", error: true);
+                    _telemetryDataCollector?.RecordEvent("document", "import.pdfsharpfail");
                     result = _pdfiumSharpDocumentLoader.Value.LoadPagesFromFile(document, password);
                 }
             }

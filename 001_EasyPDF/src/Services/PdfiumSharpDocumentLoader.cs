@@ -71,9 +71,9 @@ namespace EasyPDF.Services
                         for (uint i = 0; i < pageCount; i++)
                         {
                             var pdfiumPage = pdfiumDoc.Pages[(int)i];
-                            // Width and height are multiplied by 2.834645669, the number of points
-                            // per millimetre (72 / 25.4). For example, 210 becomes about 595.3.
-                            document.Pages.Add(_pageFactory(document, i, pdfiumPage.Width * 2.834645669, pdfiumPage.Height * 2.834645669, _pdfLibCapabilities));
+                            // PDFium gives width and height in points; they are divided by the
+                            // points per millimetre (72 / 25.4), so 595.3 becomes about 210.
+                            document.Pages.Add(_pageFactory(document, i, pdfiumPage.Width / Constants.PointsPerMm, pdfiumPage.Height / Constants.PointsPerMm, _pdfLibCapabilities));
                         }
                     }
 

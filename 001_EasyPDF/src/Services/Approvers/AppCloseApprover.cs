@@ -32,7 +32,7 @@ namespace EasyPDF.Services.Approvers
                     ".CloseApplication.Title",
                     ".CloseApplication.FilesHaveUnsavedChanges",
                     ".CloseAction.Caption", ".CancelAction.Caption",
-                    messageArgs: string.Join("\n", unsavedDocuments.Select(doc => doc.DisplayName)));
+                    args: string.Join("\n", unsavedDocuments.Select(doc => doc.DisplayName)));
 
 
                 void CloseApplication()

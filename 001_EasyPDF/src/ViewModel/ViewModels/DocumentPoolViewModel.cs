@@ -9,7 +9,6 @@ using EasyPDF.Interfaces;
 using EasyPDF.Model;
 using EasyPDF.Model.Messages;
 using EasyPDF.ViewModel.Commands;
-using EasyPDF.ViewModel.Messages;
 using GongSolutions.Wpf.DragDrop;
 using System;
 using System.Collections.Generic;
@@ -21,7 +20,6 @@ using System.Windows;
 using System.Windows.Input;
 using AbGui.Controls.Dialogs.AbMessageBox;
 using EasyPDF.View.Views;
-using Language = EasyPDF.Model.Language;
 
 namespace EasyPDF.ViewModel.ViewModels
 {
@@ -29,7 +27,7 @@ namespace EasyPDF.ViewModel.ViewModels
     /// Drop target and owner of the document list; it imports files, merges batches and reorders
     /// documents.
     /// </summary>
-    public sealed class DocumentPoolViewModel : BaseViewModel, IDocumentPool
+    public sealed class DocumentPoolViewModel : BaseViewModel, IDocumentPool, IDropTarget
     {
         private readonly IAllDocumentsHost _allDocumentsHost;
         private readonly DocumentFactory _documentFactory;

@@ -1,5 +1,4 @@
 using AlbeLix.Commands;
-using AlbeLix.Helpers;
 using AlbeLix.ViewModels;
 using AbLanguage.Model;
 using AbLog.Commons.Interfaces;
@@ -758,29 +757,29 @@ namespace EasyPDF.ViewModel.ViewModels
             {
                 _userPromptService.AskUserToConfirm<CloseActions>(UserPromptTexts.FromBaseResource(
                     ".CloseDocument.FileHasUnsavedChanges",
-                    sub: ".CloseAction.Caption",
-                    sup: ".CancelAction.Caption",
-                    param1: DisplayName
+                    yesCaptionKey: ".CloseAction.Caption",
+                    noCaptionKey: ".CancelAction.Caption",
+                    args: DisplayName
                     ), new UserPromptArgs<CloseActions>(
-                        action: performCloseActions,
-                        secondaryAccessor: null,
-                        checkBoxVisibility: false,
-                        arg: closeActions
+                        onConfirm: performCloseActions,
+                        onDeny: null,
+                        allowCancel: false,
+                        callbackArg: closeActions
                     ));
             }
             else
             {
                 _userPromptService.AskUserToConfirm<CloseActions>(UserPromptTexts.FromBaseResource(
                     ".CloseDocument.FileHasNoPages",
-                    sub: ".DeleteAction.Caption",
-                    sup: ".CloseAction.Caption",
-                    secondaryButtonResource: ".CancelAction.Caption",
-                    param1: DisplayName
+                    yesCaptionKey: ".DeleteAction.Caption",
+                    noCaptionKey: ".CloseAction.Caption",
+                    cancelCaptionKey: ".CancelAction.Caption",
+                    args: DisplayName
                     ), new UserPromptArgs<CloseActions>(
-                        action: PerformDeleteAction,
-                        secondaryAccessor: performCloseActions,
-                        checkBoxVisibility: true,
-                        arg: closeActions
+                        onConfirm: PerformDeleteAction,
+                        onDeny: performCloseActions,
+                        allowCancel: true,
+                        callbackArg: closeActions
                     ));
             }
 

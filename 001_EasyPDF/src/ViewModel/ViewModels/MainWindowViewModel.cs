@@ -2,7 +2,6 @@ using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using AlbeLix.Commands;
 using AlbeLix.ViewModels;
-using EasyPDF.Annotations;
 using EasyPDF.Interfaces;
 using EasyPDF.Model.Enums;
 using EasyPDF.Model.Messages;
@@ -49,9 +48,8 @@ namespace EasyPDF.ViewModel.ViewModels
 
         private void SwitchView(AvailableView newView)
         {
-            // handle special case for button "Go back to Start screen" => previous view is Start screen
-            // switch back to last view before start screen
-            if (newView == AvailableView.Start)
+            // "Previous" is a request to go back: switch back to the view shown before this one
+            if (newView == AvailableView.Previous)
             {
                 newView = _previousView;
             }

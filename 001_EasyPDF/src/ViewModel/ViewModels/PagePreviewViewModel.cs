@@ -16,7 +16,6 @@ using AbDefault;
 using AbGui.Controls.Dialogs.AbMessageBox;
 using AbLanguage.Interface;
 using AbLog.Commons.Interfaces;
-using EasyPDF.Annotations;
 using EasyPDF.Converters;
 using EasyPDF.Helpers;
 using EasyPDF.Interfaces;
