@@ -114,11 +114,10 @@ namespace EasyPDF.Services
             try
             {
                 _log?.Info("Creating page for " + fileName + " ...");
-                // The page is added before the image is loaded, so a failing image still leaves a
+                // The image is loaded before the page is added, so a failing image leaves no
                 // blank page in the document.
-                var page = pdfDocument.AddPage();
-
                 var image = XImage.FromFile(fileName);
+                var page = pdfDocument.AddPage();
                 _log?.Info(new StringBuilder()
                     .AppendLine("=== Imported Image info: ===")
                     .AppendLine($"Pixel dimensions: {image.PixelWidth:N2} x {image.PixelHeight:N2} px")

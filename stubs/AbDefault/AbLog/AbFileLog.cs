@@ -20,9 +20,9 @@ namespace AbLog
             _writer = new StreamWriter(new FileStream(filePath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite)) { AutoFlush = true };
         }
 
-        public void Debug(string message, Exception exception = null)
+        public void Debug(object message, Exception exception = null)
         {
-            Write(LogLevel.Debug, message, exception);
+            Write(LogLevel.Debug, message?.ToString(), exception);
         }
 
         public void Info(string message, Exception exception = null)

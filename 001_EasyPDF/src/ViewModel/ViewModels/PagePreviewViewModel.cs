@@ -302,7 +302,7 @@ namespace EasyPDF.ViewModel.ViewModels
 				// ExportPageToImage takes a zero-based page index.
 				if (!ImageExporter.ExportPageToImage(_log, _pageRenderer, file, Document, CurrentPageNo - 1))
 				{
-					ShowAlertFromResource(_userPromptService, ".ExportImage.UnknownError");
+					UserPromptServiceHelper.ShowAlertFromResource(_userPromptService, ".ExportImage.UnknownError");
 				}
 			}
 		}
@@ -346,7 +346,7 @@ namespace EasyPDF.ViewModel.ViewModels
 				// The alert text tells a missing file apart from any other render error; its
 				// callback closes the preview.
 				string promptResKey = File.Exists(filePath) ? ".PagePreview.UnknownError" : ".PagePreview.FileNotFound";
-				ShowAlertFromResource(
+				UserPromptServiceHelper.ShowAlertFromResource(
 					_userPromptService,
 					promptResKey,
 					() => ClosePreviewCommand.Execute(null),

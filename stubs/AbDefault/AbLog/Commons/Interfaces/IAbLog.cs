@@ -8,7 +8,7 @@ namespace AbLog.Commons.Interfaces
     /// </summary>
     public interface IAbLog
     {
-        void Debug(string message, Exception exception = null);
+        void Debug(object message, Exception exception = null);
 
         void Info(string message, Exception exception = null);
 

@@ -1,0 +1,78 @@
+// Replacement for the gong-wpf-dragdrop package (not served here): the drop handler used when a
+// drop target names none, moving or copying dragged items between ItemsSource lists.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+
+namespace GongSolutions.Wpf.DragDrop
+{
+    public class DefaultDropHandler : IDropTarget
+    {
+        public void DragEnter(IDropInfo dropInfo)
+        {
+            // Nothing to prepare: DragOver decides.
+        }
+
+        /// <summary>
+        /// Accepts items (not files) over a target whose ItemsSource is a list: a copy with Ctrl, a
+        /// move otherwise.
+        /// </summary>
+        public void DragOver(IDropInfo dropInfo)
+        {
+            if (dropInfo.TargetCollection is IList && dropInfo.Data is not DataObject)
+            {
+                dropInfo.DropTargetAdorner = DropTargetAdorners.Insert;
+                dropInfo.Effects = dropInfo.KeyStates.HasFlag(DragDropKeyStates.ControlKey) ? DragDropEffects.Copy : DragDropEffects.Move;
+            }
+        }
+
+        public void DragLeave(IDropInfo dropInfo)
+        {
+            // Nothing to undo: the adorner goes by itself.
+        }
+
+        /// <summary>
+        /// Inserts the dragged items at InsertIndex in their order. Within one list they are always
+        /// moved; between lists they are taken out of the source list when Effects is Move.
+        /// Example: A B C D, dragging A to insert index 3 gives B C A D.
+        /// </summary>
+        public void Drop(IDropInfo dropInfo)
+        {
+            if (dropInfo.TargetCollection is not IList target || dropInfo.Data is DataObject)
+            {
+                return;
+            }
+
+            var items = dropInfo.Data is IEnumerable enumerable && dropInfo.Data is not string
+                ? enumerable.Cast<object>().ToList()
+                : new List<object> { dropInfo.Data };
+            var insertIndex = dropInfo.InsertIndex;
+            var source = dropInfo.DragInfo?.SourceCollection as IList;
+            var sameList = ReferenceEquals(source, target);
+            if (source != null && (sameList || dropInfo.Effects == DragDropEffects.Move))
+            {
+                foreach (var item in items)
+                {
+                    var index = source.IndexOf(item);
+                    if (sameList && index >= 0 && index < insertIndex)
+                    {
+                        insertIndex--;
+                    }
+
+                    source.Remove(item);
+                }
+            }
+
+            foreach (var item in items)
+            {
+                target.Insert(insertIndex++, item);
+            }
+        }
+
+        public void DropHint(IDropHintInfo dropHintInfo)
+        {
+            // No hint to show: the insertion adorner appears once DragOver accepts.
+        }
+    }
+}
