@@ -920,9 +920,9 @@ namespace EasyPDF.ViewModel.ViewModels
                 var userReuslt = await _userPromptService.AskUserToConfirm<bool>(
                     UserPromptTexts.FromBaseResource(
                         ".SkipDupesOnCopy",
-                        sub: ".SkipDupesOnCopy.SkipDupes.Caption",
-                        sup: ".SkipDupesOnCopy.AddAll.Caption"),
-                    new UserConfirmationArgs(true, null, null, true, false));
+                        yesCaptionKey: ".SkipDupesOnCopy.SkipDupes.Caption",
+                        noCaptionKey: ".SkipDupesOnCopy.AddAll.Caption"),
+                    new UserConfirmationArgs(true, (Accessor<bool>)null, null, true, false));
 
                 if (userReuslt == null)
                 {
