@@ -146,7 +146,8 @@ namespace GongSolutions.Wpf.DragDrop
             _dragInfo = new DragInfo(pending.Source, data);
             try
             {
-                System.Windows.DragDrop.DoDragDrop(pending.Source, new DataObject(DragFormat, string.Empty), DragDropEffects.Copy | DragDropEffects.Move);
+                var effects = System.Windows.DragDrop.DoDragDrop(pending.Source, new DataObject(DragFormat, string.Empty), DragDropEffects.Copy | DragDropEffects.Move);
+                RemoveMovedItems(effects, _dragInfo);
             }
             finally
             {
@@ -162,8 +163,35 @@ namespace GongSolutions.Wpf.DragDrop
             if (pending?.SelectOnRelease == true)
             {
                 var listBox = (ListBox) pending.Source;
+                if (listBox.SelectionMode == SelectionMode.Multiple)
+                {
+                    // A click in a multiple-selection list toggles the item.
+                    listBox.SelectedItems.Remove(pending.Item);
+                    return;
+                }
+
                 listBox.SelectedItems.Clear();
                 listBox.SelectedItems.Add(pending.Item);
+            }
+        }
+
+        /// <summary>
+        /// The source side of a move: items that a drop handler has put into another collection
+        /// are taken out of the source collection.
+        /// </summary>
+        private static void RemoveMovedItems(DragDropEffects effects, DragInfo dragInfo)
+        {
+            var target = dragInfo.TargetCollection;
+            if (effects != DragDropEffects.Move || target == null || ReferenceEquals(target, dragInfo.SourceCollection)
+                || dragInfo.SourceCollection is not System.Collections.IList source)
+            {
+                return;
+            }
+
+            var items = dragInfo.Data is System.Collections.IEnumerable many ? many.Cast<object>().ToList() : new() { dragInfo.Data };
+            foreach (var item in items.Where(i => target.Cast<object>().Contains(i)))
+            {
+                source.Remove(item);
             }
         }
 
@@ -203,6 +231,10 @@ namespace GongSolutions.Wpf.DragDrop
             if (dropInfo.Effects != DragDropEffects.None)
             {
                 handler.Drop(dropInfo);
+                if (dropInfo.DragInfo is DragInfo dragInfo)
+                {
+                    dragInfo.TargetCollection = dropInfo.TargetCollection;
+                }
             }
 
             Answer(e, dropInfo, false);
