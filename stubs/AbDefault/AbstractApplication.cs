@@ -92,6 +92,7 @@ namespace AbDefault
         {
             if (!_trackStopped)
                 OnTrackStop(false);
+            Settings?.Save();
             CleanUp();
             base.OnExit(e);
         }

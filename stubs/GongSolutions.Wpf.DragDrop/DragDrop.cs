@@ -111,7 +111,7 @@ namespace GongSolutions.Wpf.DragDrop
             // A plain press on one of several selected items would select it alone and so lose the
             // selection to drag; that is put off until the button is released without a drag.
             if (itemsControl is ListBox listBox && listBox.SelectedItems.Count > 1
-                && listBox.SelectedItems.Contains(_pendingDrag.Item) && Keyboard.Modifiers == ModifierKeys.None)
+                && listBox.SelectedItems.Contains(_pendingDrag.Item) && Keyboard.Modifiers == ModifierKeys.None && e.ClickCount == 1)
             {
                 _pendingDrag.SelectOnRelease = true;
                 e.Handled = true;

@@ -36,7 +36,7 @@ namespace EasyPDF.Helpers
                 document = page.SourceDocument;
                 pageIndex = (int)page.SourceIndex;
 
-                var bmp = pageRenderer.RenderPageForExport(document.File.FullName, pageIndex, 96, document);
+                var bmp = pageRenderer.RenderPageForExport(document.File.FullName, pageIndex, 96, page.AdditionalContent);
 
                 // Rotate if required
                 int rot = page.Rotation;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows.Media.Imaging;
 
 namespace EasyPDF.Interfaces
@@ -13,6 +14,6 @@ namespace EasyPDF.Interfaces
         /// Releases renderer state held between renders.
         /// </summary>
         void FreeResources();
-        BitmapSource RenderPageForExport(string sourceFileName, int pageIndex, double dpi, IDocument sourceDocument);
+        BitmapSource RenderPageForExport(string sourceFileName, int pageIndex, double dpi, IEnumerable<IAdditionalPageContent> additionalContent);
     }
 }

@@ -78,9 +78,9 @@ namespace EasyPDF.Services
         /// <param name="pageIndex"></param>
         /// <param name="dpi"></param>
         /// <param name="sourceFileName">The full path and file name of the source document.</param>
-        /// <param name="sourceDocument">The <see cref="IDocument"/> this <see cref="IPage"/> belongs to.</param>
+        /// <param name="additionalContent">The overlays of the exported <see cref="IPage"/>.</param>
         /// <returns></returns>
-        public BitmapSource RenderPageForExport(string sourceFileName, int pageIndex, double dpi, IDocument sourceDocument)
+        public BitmapSource RenderPageForExport(string sourceFileName, int pageIndex, double dpi, IEnumerable<IAdditionalPageContent> additionalContent)
         {
             // Export opens a fresh document without a password and disposes it after rendering. It
             // does not use the display cache.
@@ -93,9 +93,7 @@ namespace EasyPDF.Services
                 var renderBmp = GetPreparedBitmapForPage(pdfPage, dpi, MaxPixelThreshold, MaxPixelThreshold);
                 pdfPage.Render(renderBmp, PageOrientations.Normal, RenderingFlags.Printing);
 
-                // The page index picks the overlay list from sourceDocument, so the index must
-                // match that document's page order.
-                AddAdditionalContent(renderBmp, sourceDocument.Pages[pageIndex].AdditionalContent, dpi);
+                AddAdditionalContent(renderBmp, additionalContent, dpi);
 
                 return renderBmp;
             }

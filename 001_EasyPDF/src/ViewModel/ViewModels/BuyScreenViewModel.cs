@@ -17,7 +17,7 @@ namespace EasyPDF.ViewModel.ViewModels
     /// View model for the purchase screen; every themed resource key is built by formatting the
     /// base resource name with a suffix, so the name must contain a {0} placeholder.
     /// </summary>
-    internal class BuyScreenViewModel : BaseViewModel, IBuyScreen
+    internal class BuyScreenViewModel : BaseViewModel, IBuyScreen, IAbMessageBoxResultCommand
     {
         private readonly string _baseResourceName;
 

@@ -291,7 +291,7 @@ namespace EasyPDF.ViewModel.ViewModels
 													 "|JPEG (*.jpg)|*.jpg" +
 													 "|Tagged Image File Format (*.tiff)|*.tiff" +
 													 "|Windows Bitmap (*.bmp)|*.bmp",
-											FileName = $"{Document.DisplayName}_{CurrentPageNo}",
+											FileName = $"{Path.GetFileNameWithoutExtension(Document.DisplayName)}_{CurrentPageNo}",
 										};
 
 			bool? result = dialog.ShowDialog();
@@ -424,12 +424,14 @@ namespace EasyPDF.ViewModel.ViewModels
 			// Adding content disables rotation, so CanRotatePage and the tooltips must be
 			// re-raised.
 			Page.AdditionalContent.Add(signature);
+			Document.MakeDirty();
 			UpdateCanRotate();
 		}
 
 		private void RemoveSignature(IAdditionalPageContent element)
 		{
 			Page.AdditionalContent.Remove(element);
+			Document.MakeDirty();
 			UpdateCanRotate();
 		}
 
