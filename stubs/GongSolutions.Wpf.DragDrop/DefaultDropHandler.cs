@@ -44,9 +44,7 @@ namespace GongSolutions.Wpf.DragDrop
                 return;
             }
 
-            var items = dropInfo.Data is IEnumerable enumerable && dropInfo.Data is not string
-                ? enumerable.Cast<object>().ToList()
-                : new List<object> { dropInfo.Data };
+            var items = DragDrop.DraggedItems(dropInfo.Data);
             var insertIndex = dropInfo.InsertIndex;
             var source = dropInfo.DragInfo?.SourceCollection as IList;
             var sameList = ReferenceEquals(source, target);

@@ -188,8 +188,7 @@ namespace GongSolutions.Wpf.DragDrop
                 return;
             }
 
-            var items = dragInfo.Data is System.Collections.IEnumerable many ? many.Cast<object>().ToList() : new() { dragInfo.Data };
-            foreach (var item in items.Where(i => target.Cast<object>().Contains(i)))
+            foreach (var item in DraggedItems(dragInfo.Data).Where(i => target.Cast<object>().Contains(i)))
             {
                 source.Remove(item);
             }
@@ -238,6 +237,16 @@ namespace GongSolutions.Wpf.DragDrop
             }
 
             Answer(e, dropInfo, false);
+        }
+
+        /// <summary>
+        /// The dragged items: the list of a multiple drag, or the single item.
+        /// </summary>
+        internal static System.Collections.Generic.List<object> DraggedItems(object data)
+        {
+            return data is System.Collections.IEnumerable many && data is not string
+                ? many.Cast<object>().ToList()
+                : new System.Collections.Generic.List<object> { data };
         }
 
         /// <summary>

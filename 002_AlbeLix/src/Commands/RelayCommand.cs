@@ -1,37 +1,16 @@
 using System;
-using System.Windows.Input;
 
 namespace AlbeLix.Commands
 {
     /// <summary>
-    /// Command that relays Execute and CanExecute to delegates; CanExecute is re-queried through
-    /// the command manager.
+    /// Command that relays Execute and CanExecute to delegates taking the plain command parameter;
+    /// CanExecute is re-queried through the command manager.
     /// </summary>
-    public class RelayCommand : ICommand
+    public class RelayCommand : RelayCommandGeneric<object>
     {
-        private readonly Action<object> _execute;
-        private readonly Predicate<object> _canExecute;
-
         public RelayCommand(Action<object> execute, Predicate<object> canExecute = null)
+            : base(execute, canExecute)
         {
-            _execute = execute ?? throw new ArgumentNullException(nameof(execute));
-            _canExecute = canExecute;
-        }
-
-        public event EventHandler CanExecuteChanged
-        {
-            add => CommandManager.RequerySuggested += value;
-            remove => CommandManager.RequerySuggested -= value;
-        }
-
-        public bool CanExecute(object parameter)
-        {
-            return _canExecute == null || _canExecute(parameter);
-        }
-
-        public void Execute(object parameter)
-        {
-            _execute(parameter);
         }
     }
 }
