@@ -19,11 +19,11 @@ using AlbeLix.Models;
 namespace AbDefault
 {
     /// <summary>
-    /// On start: reads the command line, creates the AppInformation, the log (a file in the app's
-    /// local data folder), the settings and the language, then creates the main window, gives it
-    /// the message-box layer and shows it. The switches /install, /uninstall, /bugreport and
-    /// /singleinstance start a mode in which no main window is made and the program ends at once
-    /// (/install first runs OnInstallMode). On exit: OnTrackStop, then CleanUp.
+    /// On start: creates the AppInformation and the log (a file in the app's local data folder),
+    /// reads the command line, creates the settings and the language, then creates the main
+    /// window, gives it the message-box layer and shows it. The switches /install, /uninstall,
+    /// /bugreport and /singleinstance start a mode in which no main window is made and the program
+    /// ends at once (/install first runs OnInstallMode). On exit: OnTrackStop, then CleanUp.
     /// </summary>
     public abstract class AbstractApplication : Application
     {
@@ -54,11 +54,11 @@ namespace AbDefault
         {
             base.OnStartup(e);
 
-            var showMainWindow = EvaluateCommandLineParameters();
             AppInformation = CreateAppInformation();
             Log = new AbFileLog(Path.Combine(ApplicationPathHelper.GetApplicationLocalAppDataPath(AppInformation), LogFileName));
             AbTelemetryFacade.Log = Log;
             Log.Info($"Starting {AppInformation.AppName} {AppInformation.Version}.");
+            var showMainWindow = EvaluateCommandLineParameters();
             Settings = InitializeSettings(AppInformation);
             Language = new Language();
 

@@ -1,5 +1,6 @@
-// Replacement for the gong-wpf-dragdrop package (not served here): the drop handler used when a
-// drop target names none, moving or copying dragged items between ItemsSource lists.
+// Replacement for the gong-wpf-dragdrop package (not served here): the default drop handler
+// (DragDrop.DefaultDropHandler) that a drop handler can hand a drop on to; its Drop moves or copies
+// dragged items between ItemsSource lists.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,25 +12,14 @@ namespace GongSolutions.Wpf.DragDrop
     {
         public void DragEnter(IDropInfo dropInfo)
         {
-            // Nothing to prepare: DragOver decides.
         }
 
-        /// <summary>
-        /// Accepts items (not files) over a target whose ItemsSource is a list: a copy with Ctrl, a
-        /// move otherwise.
-        /// </summary>
         public void DragOver(IDropInfo dropInfo)
         {
-            if (dropInfo.TargetCollection is IList && dropInfo.Data is not DataObject)
-            {
-                dropInfo.DropTargetAdorner = DropTargetAdorners.Insert;
-                dropInfo.Effects = dropInfo.KeyStates.HasFlag(DragDropKeyStates.ControlKey) ? DragDropEffects.Copy : DragDropEffects.Move;
-            }
         }
 
         public void DragLeave(IDropInfo dropInfo)
         {
-            // Nothing to undo: the adorner goes by itself.
         }
 
         /// <summary>
@@ -70,7 +60,6 @@ namespace GongSolutions.Wpf.DragDrop
 
         public void DropHint(IDropHintInfo dropHintInfo)
         {
-            // No hint to show: the insertion adorner appears once DragOver accepts.
         }
     }
 }

@@ -4,6 +4,7 @@
 // then dd:DragDrop.IsDragSource="True" dd:DragDrop.IsDropTarget="True" dd:DragDrop.DropHandler="{Binding}".
 using System;
 using System.Linq;
+using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -31,8 +32,7 @@ namespace GongSolutions.Wpf.DragDrop
             "IsDropTarget", typeof(bool), typeof(DragDrop), new PropertyMetadata(false, OnIsDropTargetChanged));
 
         /// <summary>
-        /// The drop handler of a drop target; when not set, the element's DataContext if it is an
-        /// <see cref="IDropTarget"/>, else <see cref="DefaultDropHandler"/>.
+        /// The drop handler of a drop target; every drop target sets one.
         /// </summary>
         public static readonly DependencyProperty DropHandlerProperty = DependencyProperty.RegisterAttached(
             "DropHandler", typeof(IDropTarget), typeof(DragDrop), new PropertyMetadata(null));
@@ -46,7 +46,8 @@ namespace GongSolutions.Wpf.DragDrop
         private static Adorner _adorner;
 
         /// <summary>
-        /// Moves or copies the dragged items into the target's ItemsSource.
+        /// Moves or copies the dragged items into the target's ItemsSource, for drop handlers that
+        /// hand a drop on to it.
         /// </summary>
         public static IDropTarget DefaultDropHandler { get; } = new global::GongSolutions.Wpf.DragDrop.DefaultDropHandler();
 
@@ -146,8 +147,7 @@ namespace GongSolutions.Wpf.DragDrop
             _dragInfo = new DragInfo(pending.Source, data);
             try
             {
-                var effects = System.Windows.DragDrop.DoDragDrop(pending.Source, new DataObject(DragFormat, string.Empty), DragDropEffects.Copy | DragDropEffects.Move);
-                RemoveMovedItems(effects, _dragInfo);
+                System.Windows.DragDrop.DoDragDrop(pending.Source, new DataObject(DragFormat, string.Empty), DragDropEffects.Copy | DragDropEffects.Move);
             }
             finally
             {
@@ -176,19 +176,18 @@ namespace GongSolutions.Wpf.DragDrop
         }
 
         /// <summary>
-        /// The source side of a move: items that a drop handler has put into another collection
-        /// are taken out of the source collection.
+        /// The source side of a move into another collection: the dragged items that the drop put
+        /// into the target (<paramref name="arriving"/> are those not in it before) are taken out of
+        /// the source collection; items it skipped, or all of them when it was cancelled, stay.
         /// </summary>
-        private static void RemoveMovedItems(DragDropEffects effects, DragInfo dragInfo)
+        private static void RemoveMovedItems(IDropInfo dropInfo, System.Collections.Generic.List<object> arriving)
         {
-            var target = dragInfo.TargetCollection;
-            if (effects != DragDropEffects.Move || target == null || ReferenceEquals(target, dragInfo.SourceCollection)
-                || dragInfo.SourceCollection is not System.Collections.IList source)
+            if (dropInfo.Effects != DragDropEffects.Move || dropInfo.DragInfo.SourceCollection is not System.Collections.IList source)
             {
                 return;
             }
 
-            foreach (var item in DraggedItems(dragInfo.Data).Where(i => target.Cast<object>().Contains(i)))
+            foreach (var item in arriving.Where(i => dropInfo.TargetCollection.Cast<object>().Contains(i)))
             {
                 source.Remove(item);
             }
@@ -220,7 +219,9 @@ namespace GongSolutions.Wpf.DragDrop
 
         /// <summary>
         /// DragOver runs once more first, so Drop sees the effects for exactly this position and
-        /// these keys; a refused drag is not dropped.
+        /// these keys; a refused drag is not dropped. For items dragged from here into another
+        /// collection, the moved ones leave the source once the handler's work is over, also work
+        /// it awaits (e.g. a question to the user), not right after the drop.
         /// </summary>
         private static void DropTarget_Drop(object sender, DragEventArgs e)
         {
@@ -229,10 +230,15 @@ namespace GongSolutions.Wpf.DragDrop
             handler.DragOver(dropInfo);
             if (dropInfo.Effects != DragDropEffects.None)
             {
-                handler.Drop(dropInfo);
-                if (dropInfo.DragInfo is DragInfo dragInfo)
+                if (dropInfo.Effects == DragDropEffects.Move && dropInfo.DragInfo is DragInfo dragInfo
+                    && dropInfo.TargetCollection is System.Collections.IEnumerable target && !ReferenceEquals(target, dragInfo.SourceCollection))
                 {
-                    dragInfo.TargetCollection = dropInfo.TargetCollection;
+                    var arriving = DraggedItems(dragInfo.Data).Where(i => !target.Cast<object>().Contains(i)).ToList();
+                    DropHandling.Run(() => handler.Drop(dropInfo), () => RemoveMovedItems(dropInfo, arriving));
+                }
+                else
+                {
+                    handler.Drop(dropInfo);
                 }
             }
 
@@ -261,8 +267,7 @@ namespace GongSolutions.Wpf.DragDrop
 
         private static IDropTarget GetHandler(object sender)
         {
-            var element = (UIElement) sender;
-            return GetDropHandler(element) ?? (element as FrameworkElement)?.DataContext as IDropTarget ?? DefaultDropHandler;
+            return GetDropHandler((UIElement) sender);
         }
 
         private static void Answer(DragEventArgs e, DropInfo dropInfo, bool showAdorner)
@@ -312,6 +317,47 @@ namespace GongSolutions.Wpf.DragDrop
             }
 
             return container;
+        }
+
+        /// <summary>
+        /// The SynchronizationContext while a drop handler runs. An async void method (the drop
+        /// handlers are async void, or run async void lambdas) reports its start and end to the
+        /// context current when it starts, so this one knows when the handler has returned and
+        /// all the async void work it started has ended, e.g. after the user answered a question
+        /// the handler awaits; then done runs. Posted continuations go to the outer context.
+        /// </summary>
+        private sealed class DropHandling : SynchronizationContext
+        {
+            private readonly SynchronizationContext _outer = Current;
+            private Action _done;
+            private int _running = 1;
+
+            public static void Run(Action drop, Action done)
+            {
+                var handling = new DropHandling { _done = done };
+                SetSynchronizationContext(handling);
+                try
+                {
+                    drop();
+                }
+                finally
+                {
+                    SetSynchronizationContext(handling._outer);
+                    handling.OperationCompleted();
+                }
+            }
+
+            public override void Post(SendOrPostCallback d, object state) => _outer.Post(d, state);
+
+            public override void OperationStarted() => _running++;
+
+            public override void OperationCompleted()
+            {
+                if (--_running == 0)
+                {
+                    _done();
+                }
+            }
         }
 
         private sealed class PendingDrag

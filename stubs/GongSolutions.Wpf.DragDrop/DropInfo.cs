@@ -22,11 +22,6 @@ namespace GongSolutions.Wpf.DragDrop
         public UIElement VisualSource { get; }
 
         public object Data { get; }
-
-        /// <summary>
-        /// Where the drop went, for removing moved items from the source afterwards.
-        /// </summary>
-        public IEnumerable TargetCollection { get; set; }
     }
 
     internal sealed class DropHintInfo : IDropHintInfo

@@ -13,8 +13,6 @@ namespace Microsoft.Xaml.Behaviors
     {
         internal abstract void Attach(DependencyObject associatedObject);
 
-        internal abstract void Detach();
-
         /// <summary>
         /// Behaviours are not cloned by EasyPDF; a clone is a fresh instance of the same type.
         /// </summary>
@@ -26,12 +24,12 @@ namespace Microsoft.Xaml.Behaviors
 
     /// <summary>
     /// Adds behaviour to an element of type <typeparamref name="T"/>; derived classes hook the
-    /// element in <see cref="OnAttached"/> and unhook it in <see cref="OnDetaching"/>.
+    /// element in <see cref="OnAttached"/>. Behaviours stay attached for the element's lifetime.
     /// </summary>
     public abstract class Behavior<T> : Behavior where T : DependencyObject
     {
         /// <summary>
-        /// The element the behaviour is attached to; null while detached.
+        /// The element the behaviour is attached to; null until it is attached.
         /// </summary>
         protected T AssociatedObject { get; private set; }
 
@@ -39,20 +37,10 @@ namespace Microsoft.Xaml.Behaviors
         {
         }
 
-        protected virtual void OnDetaching()
-        {
-        }
-
         internal override void Attach(DependencyObject associatedObject)
         {
             AssociatedObject = (T) associatedObject;
             OnAttached();
-        }
-
-        internal override void Detach()
-        {
-            OnDetaching();
-            AssociatedObject = null;
         }
     }
 }

@@ -52,7 +52,7 @@ namespace Microsoft.Xaml.Behaviors
         {
             foreach (var action in Actions)
             {
-                action.Invoke(e);
+                action.Invoke();
             }
         }
 

@@ -2,7 +2,6 @@
 // collections that XAML fills, as in
 // <b:Interaction.Behaviors><local:SomeBehavior /></b:Interaction.Behaviors> and
 // <b:Interaction.Triggers><b:EventTrigger EventName="Loaded">...</b:EventTrigger></b:Interaction.Triggers>.
-using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Windows;
 
@@ -42,13 +41,11 @@ namespace Microsoft.Xaml.Behaviors
     }
 
     /// <summary>
-    /// Attaches each behaviour to the owning element when it is added and detaches it when it is
-    /// removed.
+    /// Attaches each behaviour to the owning element when it is added.
     /// </summary>
     public sealed class BehaviorCollection : FreezableCollection<Behavior>
     {
         private readonly DependencyObject _owner;
-        private readonly List<Behavior> _attached = new List<Behavior>();
 
         internal BehaviorCollection(DependencyObject owner)
         {
@@ -58,23 +55,9 @@ namespace Microsoft.Xaml.Behaviors
 
         private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            // A reset (Clear) gives no old items, so the attached list tells what to detach.
-            foreach (var behavior in _attached.ToArray())
+            foreach (Behavior behavior in e.NewItems ?? new Behavior[0])
             {
-                if (!Contains(behavior))
-                {
-                    behavior.Detach();
-                    _attached.Remove(behavior);
-                }
-            }
-
-            foreach (var behavior in this)
-            {
-                if (!_attached.Contains(behavior))
-                {
-                    behavior.Attach(_owner);
-                    _attached.Add(behavior);
-                }
+                behavior.Attach(_owner);
             }
         }
 

@@ -1,14 +1,12 @@
 // Replacement for the Microsoft.Xaml.Behaviors.Wpf package (not served here): the action that
 // runs a command when its event trigger fires.
-using System;
 using System.Windows;
 using System.Windows.Input;
 
 namespace Microsoft.Xaml.Behaviors
 {
     /// <summary>
-    /// Executes <see cref="Command"/> with <see cref="CommandParameter"/>, or with the event's
-    /// arguments when no parameter is set and <see cref="PassEventArgsToCommand"/> is true.
+    /// Executes <see cref="Command"/> with <see cref="CommandParameter"/>.
     /// </summary>
     public sealed class InvokeCommandAction : Freezable
     {
@@ -17,9 +15,6 @@ namespace Microsoft.Xaml.Behaviors
 
         public static readonly DependencyProperty CommandParameterProperty = DependencyProperty.Register(
             nameof(CommandParameter), typeof(object), typeof(InvokeCommandAction), new PropertyMetadata(null));
-
-        public static readonly DependencyProperty PassEventArgsToCommandProperty = DependencyProperty.Register(
-            nameof(PassEventArgsToCommand), typeof(bool), typeof(InvokeCommandAction), new PropertyMetadata(false));
 
         public ICommand Command
         {
@@ -33,18 +28,12 @@ namespace Microsoft.Xaml.Behaviors
             set => SetValue(CommandParameterProperty, value);
         }
 
-        public bool PassEventArgsToCommand
-        {
-            get => (bool) GetValue(PassEventArgsToCommandProperty);
-            set => SetValue(PassEventArgsToCommandProperty, value);
-        }
-
         /// <summary>
         /// Does nothing when no command is bound or the command cannot execute.
         /// </summary>
-        internal void Invoke(EventArgs eventArgs)
+        internal void Invoke()
         {
-            var parameter = CommandParameter ?? (PassEventArgsToCommand ? eventArgs : null);
+            var parameter = CommandParameter;
             if (Command?.CanExecute(parameter) == true)
             {
                 Command.Execute(parameter);

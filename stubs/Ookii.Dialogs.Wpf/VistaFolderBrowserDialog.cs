@@ -10,17 +10,16 @@ namespace Ookii.Dialogs.Wpf
     public class VistaFolderBrowserDialog
     {
         /// <summary>
-        /// The chosen folder after <see cref="ShowDialog"/> returned true; the folder the dialog
-        /// opens in when set before.
+        /// The chosen folder after <see cref="ShowDialog"/> returned true.
         /// </summary>
-        public string SelectedPath { get; set; }
+        public string SelectedPath { get; private set; }
 
         /// <summary>
         /// Shows the dialog over the active window; true when a folder was chosen.
         /// </summary>
         public bool? ShowDialog()
         {
-            var dialog = new OpenFolderDialog { InitialDirectory = SelectedPath };
+            var dialog = new OpenFolderDialog();
             var result = dialog.ShowDialog();
             if (result == true)
             {

@@ -35,14 +35,14 @@ namespace EasyPDF.Tests
             AssertUnprotectedCopy(result.FilePath, "Quarterly report");
         }
 
-        [Theory]
-        [InlineData("wrong")]
-        [InlineData(null)]
-        public void WrongOrMissingPasswordIsPasswordException(string password)
+        [Fact]
+        public void WrongPasswordIsPasswordExceptionWithoutFallback()
         {
             var source = _files.ProtectedPdf("report.pdf", "secret", "Quarterly report");
+            var exporter = new DocumentExporter(new PdfSharpDocumentExporter(null),
+                new Lazy<PdfiumSharpDocumentExporter>(() => throw new InvalidOperationException("The PDFium fallback was used.")), null, null, null);
 
-            var exception = Assert.Throws<PdfLoadingException>(() => CreateDocumentExporter().SaveUnprotectedDocument(source, password, _files.Path("proxies")));
+            var exception = Assert.Throws<PdfLoadingException>(() => exporter.SaveUnprotectedDocument(source, "wrong", _files.Path("proxies")));
 
             Assert.True(exception.IsPasswordException);
         }

@@ -19,10 +19,11 @@ namespace EasyPDF.Tests
             using var listener = new HttpListener();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             listener.Start();
+            string acceptEncoding = null;
             var served = Task.Run(() =>
             {
                 var context = listener.GetContext();
-                Assert.Contains("gzip", context.Request.Headers["Accept-Encoding"]);
+                acceptEncoding = context.Request.Headers["Accept-Encoding"];
                 using var packed = new MemoryStream();
                 using (var gzip = new GZipStream(packed, CompressionMode.Compress, true))
                     gzip.Write(Encoding.UTF8.GetBytes("hello gzip"));
@@ -34,6 +35,7 @@ namespace EasyPDF.Tests
             using var client = new WebClientGzip();
             Assert.Equal("hello gzip", client.DownloadString($"http://127.0.0.1:{port}/"));
             await served;
+            Assert.Contains("gzip", acceptEncoding);
 
             var file = Path.GetTempFileName();
             File.WriteAllText(file, "plain file");

@@ -96,10 +96,11 @@ namespace EasyPDF.Services
                 _telemetryDataCollector.RecordEvent("page", "undelete", "pageCount", snapshot.Count);
 
                 // Re-inserting pages at their original indices works only in ascending order. Each
-                // lower page must already be back before the next one goes in.
+                // lower page must already be back before the next one goes in. An index past the
+                // end (pages were moved out since) puts the page at the end.
                 foreach (var kvp in snapshot)
                 {
-                    document.Pages.Insert(kvp.Key, kvp.Value);
+                    document.Pages.Insert(Math.Min(kvp.Key, document.Pages.Count), kvp.Value);
                 }
             }
         }

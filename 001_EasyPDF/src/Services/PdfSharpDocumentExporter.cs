@@ -84,9 +84,10 @@ namespace EasyPDF.Services
                     }
 
                     var sourcePage = sourceDoc.Pages[(int)page.SourceIndex];
-                    // The page's rotation is added to the rotation already in the source file.
-                    sourcePage.Rotate += page.Rotation;
-                    newDoc.AddPage(sourcePage);
+                    // The page's rotation is added to the rotation already in the source file. It
+                    // is set on the added page, a copy of its own, so a repeated source page keeps
+                    // its own rotation.
+                    newDoc.AddPage(sourcePage).Rotate += page.Rotation;
 
                     additionalContentFound = additionalContentFound || page.AdditionalContent.Any();
                 }
@@ -252,8 +253,7 @@ namespace EasyPDF.Services
             {
                 return;
             }
-            page.Orientation = PdfSharp.PageOrientation.Portrait;
-            gfx.RotateAtTransform(-rotation, new XPoint(gfx.PageSize.Height / 2, gfx.PageSize.Width / 2));
+            gfx.RotateAtTransform(-rotation, new XPoint(gfx.PageSize.Width / 2, gfx.PageSize.Height / 2));
 
             // The shift is half the difference between height and width. For a 595 × 842 page it
             // is 123.5.
@@ -263,7 +263,6 @@ namespace EasyPDF.Services
                 switch (Math.Abs(rotation))
                 {
                     case 90: gfx.TranslateTransform(-marginDist, marginDist); break;
-                    case 180: gfx.TranslateTransform(marginDist * 2, -marginDist * 2); break;
                     case 270: gfx.TranslateTransform(-marginDist, marginDist); break;
                     default: break;
                 }
@@ -273,7 +272,6 @@ namespace EasyPDF.Services
                 switch (Math.Abs(rotation))
                 {
                     case 90: gfx.TranslateTransform(marginDist, -marginDist); break;
-                    case 180: gfx.TranslateTransform(-marginDist * 2, marginDist * 2); break;
                     case 270: gfx.TranslateTransform(marginDist, -marginDist); break;
                     default: break;
                 }

@@ -65,7 +65,10 @@ namespace EasyPDF.Services
                         for (uint i = 0; i < pageCount; i++)
                         {
                             var page = importDocument.Pages[(int) i];
-                            document.Pages.Add(_pageFactory(document, i, page.Width.Millimeter, page.Height.Millimeter, _pdfLibCapabilities));
+                            // Width and height are the media box; a page turned by 90 or 270
+                            // degrees is shown with the two swapped.
+                            bool turned = page.Rotate % 180 != 0;
+                            document.Pages.Add(_pageFactory(document, i, (turned ? page.Height : page.Width).Millimeter, (turned ? page.Width : page.Height).Millimeter, _pdfLibCapabilities));
                         }
                     }
                     _log?.Info("Page import done.");

@@ -9,6 +9,8 @@ using EasyPDF.Interfaces;
 using EasyPDF.Helpers;
 using System.Linq;
 using System.Text;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using AbLog.Commons.Interfaces;
 using JetBrains.Annotations;
 
@@ -116,7 +118,7 @@ namespace EasyPDF.Services
                 _log?.Info("Creating page for " + fileName + " ...");
                 // The image is loaded before the page is added, so a failing image leaves no
                 // blank page in the document.
-                var image = XImage.FromFile(fileName);
+                var image = LoadImage(fileName);
                 var page = pdfDocument.AddPage();
                 _log?.Info(new StringBuilder()
                     .AppendLine("=== Imported Image info: ===")
@@ -174,6 +176,34 @@ namespace EasyPDF.Services
                 _log?.Warn("Ignoring error importing image " + fileName + ".", ex);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// The core build of PDFsharp reads BMP, JPEG and true-colour PNG only; any other image
+        /// the import offers (GIF, TIFF, palette PNG) is decoded with WPF, first frame, and handed
+        /// on as a true-colour PNG stream.
+        /// </summary>
+        private static XImage LoadImage(string fileName)
+        {
+            try
+            {
+                return XImage.FromFile(fileName);
+            }
+            catch (Exception)
+            {
+                return XImage.FromStream(DecodeToPngStream(fileName));
+            }
+        }
+
+        private static Stream DecodeToPngStream(string fileName)
+        {
+            var decoder = BitmapDecoder.Create(new Uri(Path.GetFullPath(fileName)), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+            var encoder = new PngBitmapEncoder();
+            encoder.Frames.Add(BitmapFrame.Create(new FormatConvertedBitmap(decoder.Frames[0], PixelFormats.Bgra32, null, 0)));
+            var stream = new MemoryStream();
+            encoder.Save(stream);
+            stream.Position = 0;
+            return stream;
         }
     }
 }

@@ -46,6 +46,15 @@ namespace AlbeLix.ViewModels
         }
 
         /// <summary>
+        /// Drops every PropertyChanged subscriber, such as those a shallow copy took over from its
+        /// original.
+        /// </summary>
+        protected void ClearPropertyChangedSubscribers()
+        {
+            PropertyChanged = null;
+        }
+
+        /// <summary>
         /// Checks the value against the validation attributes of the named property and publishes
         /// the errors through INotifyDataErrorInfo.
         /// </summary>

@@ -1,6 +1,5 @@
 // Stand-in for the maker's application framework (AbTelemetry): events are kept in memory and
 // written to the log; nothing is sent anywhere. Touches no WPF type, so it also runs without WPF.
-using System;
 using System.Collections.Generic;
 using AbLog.Commons.Interfaces;
 using AbTelemetry.Implementation;
@@ -18,7 +17,7 @@ namespace AbTelemetry
 
         public static void AddLocalEventTelemetry(string category, string action, string label = null, double value = 0, bool nonInteractive = false)
         {
-            var telemetry = new LocalEventTelemetry(DateTime.Now, category, action, label, value, nonInteractive);
+            var telemetry = new LocalEventTelemetry(category, action, label, value, nonInteractive);
             lock (Events)
             {
                 Events.Add(telemetry);

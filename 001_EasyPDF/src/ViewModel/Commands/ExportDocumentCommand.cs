@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Input;
@@ -85,7 +86,9 @@ namespace EasyPDF.ViewModel.Commands
             if (await _userPromptService.AskUserToConfirmFromResource(".ViewAfterExport", false,
                     () => _appSettings.ViewAfterExport, () => _appSettings.ViewAfterExportDSA) == true)
             {
-                document.OpenInDefaultViewer();
+                // The saved file, not document.File, which a password export leaves on its
+                // unprotected copy.
+                Process.Start(new ProcessStartInfo(dialog.FileName) { UseShellExecute = true });
             }
             _appSettings.Save();
         }

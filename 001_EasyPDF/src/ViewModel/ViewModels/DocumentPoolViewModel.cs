@@ -333,10 +333,13 @@ namespace EasyPDF.ViewModel.ViewModels
                         HandleImportDocumentException(pdfLoadingException, document, fileName,
                                                       ".ImportDocument.UnknownError");
                     }
+
+                    document = null;
                 }
                 catch (Exception exception)
                 {
                     HandleImportDocumentException(exception, document, fileName, ".ImportDocument.UnknownError");
+                    document = null;
                 }
             }
 

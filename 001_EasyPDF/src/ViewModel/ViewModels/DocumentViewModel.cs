@@ -728,16 +728,18 @@ namespace EasyPDF.ViewModel.ViewModels
         }
 
         /// <summary>
-        /// The file is deleted only when no other process holds it. Otherwise the user is told and
-        /// the document stays open.
+        /// The renderer first lets go of the files it keeps open. The file is deleted only when no
+        /// other process holds it. Otherwise the user is told and the document stays open. A
+        /// document without a file just closes.
         /// </summary>
         private void PerformDeleteAction(CloseActions ca)
         {
-            if (File.CanGetExclusiveHandle())
+            _pageRenderer.FreeResources();
+            if (File == null || File.CanGetExclusiveHandle())
             {
                 DocumentPool.Documents.Remove(this);
                 _allDocuments.Remove(this);
-                File.Delete();
+                File?.Delete();
                 UpdateLoadState();
             }
             else

@@ -112,8 +112,11 @@ namespace EasyPDF.ViewModel.ViewModels
 		public object Clone()
 		{
 			// Shallow copy, so the clone keeps the same SourceIndex and SourceDocument and
-			// IsSameSource stays true.
-			return MemberwiseClone();
+			// IsSameSource stays true. The clone starts without the original's subscribers, so only
+			// the document that holds it reacts to its changes.
+			var clone = (PageViewModel)MemberwiseClone();
+			clone.ClearPropertyChangedSubscribers();
+			return clone;
 		}
 
 		/// <inheritdoc />

@@ -1,21 +1,17 @@
 // Stand-in for the maker's application framework (AbTelemetry): one event recorded on this
 // machine. Touches no WPF type.
-using System;
-
 namespace AbTelemetry.Implementation
 {
     public class LocalEventTelemetry
     {
-        public DateTime Time { get; }
         public string Category { get; }
         public string Action { get; }
         public string Label { get; }
         public double Value { get; }
         public bool NonInteractive { get; }
 
-        public LocalEventTelemetry(DateTime time, string category, string action, string label, double value, bool nonInteractive)
+        public LocalEventTelemetry(string category, string action, string label, double value, bool nonInteractive)
         {
-            Time = time;
             Category = category;
             Action = action;
             Label = label;

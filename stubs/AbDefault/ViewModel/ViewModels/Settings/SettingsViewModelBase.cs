@@ -10,32 +10,17 @@ using AlbeLix.ViewModels;
 namespace AbDefault.ViewModel.ViewModels.Settings
 {
     /// <summary>
-    /// Holds what the settings screen works on: the application's settings and information, the
-    /// signed-in user's e-mail (empty when nobody is signed in), language and log.
+    /// Holds what the settings screen works on: the application's settings. The other arguments
+    /// are taken as SettingsViewModel passes them and not used.
     /// </summary>
     public abstract class SettingsViewModelBase : BaseViewModel
     {
-        public AppInformation AppInformation { get; }
-
         public ISettings Settings { get; }
-
-        public string UserEmail { get; }
-
-        public Language Language { get; }
-
-        protected IAbLog Log { get; }
-
-        protected SettingsExportImportConfiguration ExportImportConfiguration { get; }
 
         protected SettingsViewModelBase(AppInformation appInformation, ISettings settings, IAbLog log, Language language, string userEmail,
             SettingsExportImportConfiguration configuration)
         {
-            AppInformation = appInformation;
             Settings = settings;
-            Log = log;
-            Language = language;
-            UserEmail = userEmail;
-            ExportImportConfiguration = configuration;
         }
     }
 }

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using AbDefault;
 using AbGui.Controls.Dialogs.AbMessageBox.Interfaces;
 using AbGui.Controls.Dialogs.AbMessageBox.View;
 
@@ -17,15 +16,12 @@ namespace AbGui.Controls.Dialogs.AbMessageBox
         private const string ContainerName = "AbMessageBoxContainer";
 
         /// <summary>
-        /// Shows the content over the window until it closes, then calls ready with the result.
-        /// When the content (or its DataContext) is an IAbMessageBoxResultCommand, its ButtonClicked
-        /// closes the box and the buttons and captions given here are not used; otherwise the box
-        /// shows the given buttons (captions default to the AbGui.* texts).
+        /// Shows the content over the window until the content's IAbMessageBoxResultCommand (the
+        /// content itself or its DataContext) raises ButtonClicked, then calls ready with the result.
+        /// The content brings its own buttons; title, buttons, captions and closeOnBackgroundClick
+        /// are taken as the callers pass them and not used.
         /// </summary>
         /// <param name="content">what to show: a control or any object</param>
-        /// <param name="title">heading above the content, none when null</param>
-        /// <param name="buttons">buttons shown for content without a result command</param>
-        /// <param name="closeOnBackgroundClick">whether a click beside the box closes it with MessageBoxResult.None</param>
         /// <param name="owner">window whose message-box layer is used, the main window when null</param>
         /// <param name="ready">called with the result once the box is closed</param>
         public static void ShowInternal(object content, string title = null, MessageBoxButton buttons = MessageBoxButton.OK,
@@ -36,11 +32,6 @@ namespace AbGui.Controls.Dialogs.AbMessageBox
             var panel = (AbMessageBoxPanel)container.Content;
             var resultCommand = content as IAbMessageBoxResultCommand ?? (content as FrameworkElement)?.DataContext as IAbMessageBoxResultCommand;
 
-            var body = new StackPanel();
-            if (title != null)
-                body.Children.Add(new TextBlock { Text = title, FontWeight = FontWeights.Bold, Margin = new Thickness(0, 0, 0, 8) });
-            body.Children.Add(new ContentControl { Content = content, Focusable = false });
-
             var layer = new Grid { Background = new SolidColorBrush(Color.FromArgb(0x80, 0, 0, 0)) };
             KeyboardNavigation.SetTabNavigation(layer, KeyboardNavigationMode.Cycle);
             layer.Children.Add(new Border
@@ -49,36 +40,17 @@ namespace AbGui.Controls.Dialogs.AbMessageBox
                 Padding = new Thickness(16),
                 HorizontalAlignment = HorizontalAlignment.Center,
                 VerticalAlignment = VerticalAlignment.Center,
-                Child = body
+                Child = new ContentControl { Content = content, Focusable = false }
             });
 
             ButtonClicked onButtonClicked = null;
-            void Close(MessageBoxResult result)
+            onButtonClicked = (sender, args) =>
             {
-                if (resultCommand != null)
-                    resultCommand.ButtonClicked -= onButtonClicked;
+                resultCommand.ButtonClicked -= onButtonClicked;
                 panel.Children.Remove(layer);
-                ready?.Invoke(result);
-            }
-
-            if (resultCommand != null)
-            {
-                onButtonClicked = (sender, args) => Close(args.Result);
-                resultCommand.ButtonClicked += onButtonClicked;
-            }
-            else
-            {
-                body.Children.Add(CreateButtonBar(buttons, okCaption, yesCaption, noCaption, cancelCaption, Close));
-            }
-
-            if (closeOnBackgroundClick)
-            {
-                layer.MouseLeftButtonDown += (sender, e) =>
-                {
-                    if (e.OriginalSource == layer)
-                        Close(MessageBoxResult.None);
-                };
-            }
+                ready?.Invoke(args.Result);
+            };
+            resultCommand.ButtonClicked += onButtonClicked;
 
             // Keyboard focus moves into the box and Tab stays inside it while it is open.
             layer.Loaded += (sender, e) => layer.MoveFocus(new TraversalRequest(FocusNavigationDirection.First));
@@ -114,36 +86,6 @@ namespace AbGui.Controls.Dialogs.AbMessageBox
             if (NameScope.GetNameScope(window) == null)
                 NameScope.SetNameScope(window, new NameScope());
             window.RegisterName(ContainerName, container);
-        }
-
-        private static StackPanel CreateButtonBar(MessageBoxButton buttons, string okCaption, string yesCaption, string noCaption,
-            string cancelCaption, Action<MessageBoxResult> close)
-        {
-            var bar = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right, Margin = new Thickness(0, 12, 0, 0) };
-
-            void Add(MessageBoxResult result, string caption, string captionKey)
-            {
-                var button = new Button
-                {
-                    Content = caption ?? AbstractApplication.Language.GetTranslation(captionKey),
-                    MinWidth = 75,
-                    Margin = new Thickness(8, 0, 0, 0)
-                };
-                button.Click += (sender, e) => close(result);
-                bar.Children.Add(button);
-            }
-
-            if (buttons == MessageBoxButton.OK || buttons == MessageBoxButton.OKCancel)
-                Add(MessageBoxResult.OK, okCaption, "AbGui.Ok");
-            if (buttons == MessageBoxButton.YesNo || buttons == MessageBoxButton.YesNoCancel)
-            {
-                Add(MessageBoxResult.Yes, yesCaption, "AbGui.Yes");
-                Add(MessageBoxResult.No, noCaption, "AbGui.No");
-            }
-            if (buttons == MessageBoxButton.OKCancel || buttons == MessageBoxButton.YesNoCancel)
-                Add(MessageBoxResult.Cancel, cancelCaption, "AbGui.Cancel");
-
-            return bar;
         }
     }
 }
