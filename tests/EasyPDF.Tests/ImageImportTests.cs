@@ -1,7 +1,11 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using EasyPDF.Services;
 using PdfSharp;
+using PdfSharp.Pdf.Content;
+using PdfSharp.Pdf.Content.Objects;
 using PdfSharp.Pdf.IO;
 using Xunit;
 
@@ -33,6 +37,21 @@ namespace EasyPDF.Tests
             Assert.Equal(2, pdf.PageCount);
             Assert.Equal(PageOrientation.Landscape, pdf.Pages[0].Orientation);
             Assert.Equal(PageOrientation.Portrait, pdf.Pages[1].Orientation);
+        }
+
+        [Fact]
+        public void ImageIsDrawnAtTheSizeItsResolutionGives()
+        {
+            string output = "scan.pdf";
+            _generator.GenerateDocumentFromImages(new[] { _files.Jpeg("scan.jpg", 96, 48, dpi: 144) }, _files.Folder, ref output);
+
+            // 96 x 48 pixels at 144 dpi are 2/3 x 1/3 inch, 48 x 24 points: the width and height
+            // of the image's placement matrix.
+            using var pdf = PdfReader.Open(output, PdfDocumentOpenMode.Import);
+            var placement = ContentReader.ReadContent(pdf.Pages[0]).OfType<COperator>().Single(op => op.OpCode.Name == "cm")
+                .Operands.Select(operand => double.Parse(operand.ToString(), CultureInfo.InvariantCulture)).ToArray();
+            Assert.Equal(48, placement[0], 3);
+            Assert.Equal(24, placement[3], 3);
         }
 
         [Fact]

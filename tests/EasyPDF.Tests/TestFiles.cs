@@ -71,14 +71,14 @@ namespace EasyPDF.Tests
         }
 
         /// <summary>
-        /// A baseline greyscale JPEG at 72 dpi whose blocks are all mid-grey: each block codes a DC
-        /// difference of zero and an end of block, one bit each.
+        /// A baseline greyscale JPEG at 72 dpi (or the given one) whose blocks are all mid-grey: each
+        /// block codes a DC difference of zero and an end of block, one bit each.
         /// </summary>
-        public string Jpeg(string name, int width, int height)
+        public string Jpeg(string name, int width, int height, int dpi = 72)
         {
             using var jpeg = new MemoryStream();
             jpeg.Write(new byte[] { 0xFF, 0xD8 });
-            WriteSegment(jpeg, 0xE0, new byte[] { (byte)'J', (byte)'F', (byte)'I', (byte)'F', 0, 1, 1, 1, 0, 72, 0, 72, 0, 0 });
+            WriteSegment(jpeg, 0xE0, new byte[] { (byte)'J', (byte)'F', (byte)'I', (byte)'F', 0, 1, 1, 1, 0, (byte)dpi, 0, (byte)dpi, 0, 0 });
             var quantisation = new byte[65];
             Array.Fill(quantisation, (byte)1, 1, 64);
             WriteSegment(jpeg, 0xDB, quantisation);

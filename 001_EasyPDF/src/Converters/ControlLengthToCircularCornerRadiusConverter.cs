@@ -13,7 +13,7 @@ namespace EasyPDF.Converters
         {
             // Null, NaN and unset lengths give square corners instead of an invalid cast or a NaN
             // radius.
-            if (value == null || double.IsNaN((double) value) || value == DependencyProperty.UnsetValue)
+            if (value == null || value == DependencyProperty.UnsetValue || double.IsNaN((double) value))
             {
                 return new CornerRadius(0);
             }

@@ -108,7 +108,7 @@ namespace EasyPDF.Helpers
         }
 
         /// <summary>
-        /// Plain objects fall back to ToString; a null argument throws here.
+        /// Plain objects fall back to ToString; a null argument gives an empty string.
         /// </summary>
         private string DefaultFormat(string format, object arg, IFormatProvider formatProvider)
         {
@@ -116,7 +116,7 @@ namespace EasyPDF.Helpers
             {
                 return formattableArg.ToString(format, formatProvider);
             }
-            return arg.ToString();
+            return arg?.ToString() ?? string.Empty;
         }
 
     }

@@ -39,8 +39,8 @@ namespace EasyPDF.Helpers
         /// <returns>calculated resultant points</returns>
         public static double PixelsToPoints(double pixels, double dpi)
         {
-            // For example, 144 pixels at 72 dpi gives 144.
-            return pixels * PointsToInchFactor * dpi;
+            // For example, 144 pixels at 72 dpi gives 144, and 96 pixels at 96 dpi give 72.
+            return pixels / dpi / PointsToInchFactor;
         }
     }
 }

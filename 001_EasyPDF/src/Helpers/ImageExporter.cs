@@ -56,12 +56,12 @@ namespace EasyPDF.Helpers
         }
 
         /// <summary>
-        /// The extension match is case-sensitive, so ".PNG" counts as unsupported.
+        /// The extension match ignores case, so ".PNG" is a PNG.
         /// </summary>
         private static bool ConvertToImage(IAbLog log, FileInfo targetFileInfo, BitmapSource bmp)
         {
             BitmapEncoder encoder = null;
-            switch (targetFileInfo.Extension)
+            switch (targetFileInfo.Extension.ToLowerInvariant())
             {
                 case ".bmp":
                     encoder = new BmpBitmapEncoder();

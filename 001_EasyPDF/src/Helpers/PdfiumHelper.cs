@@ -4,6 +4,9 @@ using EasyPDF.Interfaces;
 using PDFiumSharp;
 using System.Text.RegularExpressions;
 using System.Diagnostics;
+using System;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace EasyPDF.Helpers
 {
@@ -26,19 +29,19 @@ namespace EasyPDF.Helpers
             if (Regex.IsMatch(path, @"[^\u0000-\u00ff]"))
             {
                 var proxyFolder = ImportProxiesHelper.GetFolderPath();
-                // GetHashCode of a string is only stable within a single process run on .NET
-                // Framework, and two different paths can share the same hash.
-                var target = Path.Combine(proxyFolder, $"{path.GetHashCode():x}");
+                // The copy is named by the SHA-256 of the path, the same in every run and distinct
+                // for distinct paths.
+                var target = Path.Combine(proxyFolder, Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(path))));
                 target = Path.ChangeExtension(target, Path.GetExtension(path));
 
-                // An existing copy is reused as it is, so changes to the source file made after
-                // the copy are not seen.
-                if (!File.Exists(target))
+                // The copy keeps the source's time stamp, and an existing copy is reused only while
+                // the two match, so changes made to the source after the copy are copied again.
+                if (!File.Exists(target) || File.GetLastWriteTimeUtc(target) != File.GetLastWriteTimeUtc(path))
                 {
                     log?.Info("Path was not safe for use with PdfiumSharp. Creating temp copy...\n'"+path+"' => '"+target+"'");
 
                     Directory.CreateDirectory(proxyFolder);
-                    File.Copy(path, target);
+                    File.Copy(path, target, true);
                 }
                 else
                 {

@@ -173,7 +173,7 @@ namespace EasyPDF.Services
             for (int i = 0; i < tmpDoc.PageCount; i++)
             {
                 PdfPage pdfPage = tmpDoc.Pages[i];
-                XGraphics gfx = XGraphics.FromPdfPage(pdfPage);
+                using XGraphics gfx = XGraphics.FromPdfPage(pdfPage);
 
                 FixGraphicsRotation(pdfPage, gfx);
 
@@ -185,7 +185,8 @@ namespace EasyPDF.Services
                     int logoWidthMax = (int)(150 * additionalContent.Width / mmPerInch);
                     int logoHeightMax = (int)(150 * additionalContent.Height / mmPerInch);
 
-                    var imagey = XImage.FromStream(additionalContent.GetBitmapContent(logoWidthMax, logoHeightMax, 96, 96));
+                    using var imageStream = additionalContent.GetBitmapContent(logoWidthMax, logoHeightMax, 96, 96);
+                    using var imagey = XImage.FromStream(imageStream);
 
                     double startX = XUnit.FromMillimeter(additionalContent.Left).Point;
                     double startY = XUnit.FromMillimeter(additionalContent.Top).Point;

@@ -118,7 +118,7 @@ namespace EasyPDF.Services
                 _log?.Info("Creating page for " + fileName + " ...");
                 // The image is loaded before the page is added, so a failing image leaves no
                 // blank page in the document.
-                var image = LoadImage(fileName);
+                using var image = LoadImage(fileName);
                 var page = pdfDocument.AddPage();
                 _log?.Info(new StringBuilder()
                     .AppendLine("=== Imported Image info: ===")
@@ -167,7 +167,7 @@ namespace EasyPDF.Services
                 // The image is centred by offsetting half its size from the page centre.
                 double xOffset = page.Width / 2.0;
                 double yOffset = page.Height / 2.0;
-                var pageGraphics = XGraphics.FromPdfPage(page);
+                using var pageGraphics = XGraphics.FromPdfPage(page);
                 pageGraphics.DrawImage(image, xOffset - imageWidth / 2.0, yOffset - imageHeight / 2.0, imageWidth, imageHeight);
                 return true;
             }

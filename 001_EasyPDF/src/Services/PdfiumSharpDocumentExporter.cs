@@ -25,7 +25,7 @@ namespace EasyPDF.Services
             // Source files are opened once each and cached by document, so many pages from one
             // file share an open handle.
             ExportResult result = new ExportResult { Success = false };
-            PdfDocument newDoc = new PdfDocument();
+            using PdfDocument newDoc = new PdfDocument();
             Dictionary<IDocument, PdfDocument> sourceDocuments = new Dictionary<IDocument, PdfDocument>();
             List<string> inaccessibleSourceDocuments = new List<string>();
             using (WaitCursor _ = new WaitCursor(_log))
@@ -102,6 +102,10 @@ namespace EasyPDF.Services
                 AttemptToTransferMetaData(sourceDoc, out var newDoc);
                 Directory.CreateDirectory(targetFolder);
                 SaveWithDefaultOptions(result.FilePath, newDoc, removeSecurity: true);
+                // A new document that holds copied pages is closed here; the source is closed
+                // below.
+                if (newDoc != sourceDoc)
+                    newDoc.Close();
             }
             finally
             {

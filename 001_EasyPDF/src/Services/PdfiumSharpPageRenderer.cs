@@ -175,8 +175,8 @@ namespace EasyPDF.Services
         /// </summary>
         private static WriteableBitmap GetPreparedBitmapForPage(PDFiumSharp.PdfPage page, double dpi, uint maxWidth, uint maxHeight)
         {
-            double outputWidth = ImageCalcHelper.PixelsToPoints(page.Width, dpi);
-            double outputHeight = ImageCalcHelper.PixelsToPoints(page.Height, dpi);            
+            double outputWidth = page.Width / 72.0 * dpi;
+            double outputHeight = page.Height / 72.0 * dpi;
             ImageCalcHelper.EnsureMaxPixelDimensions(ref outputWidth, ref outputHeight, maxWidth, maxHeight);
 
             //initialize a bitmap which will hold the rendered image from libpdfium. A white background is forced by setting alpha & co. to max

@@ -69,7 +69,7 @@ namespace EasyPDF.Services
 
         public Stream GetBitmapStreamFromStrokesFile(string strokesFilePath, ref int pixelWidth, ref int pixelHeight, double dpiX = 96.0, double dpiY = 96.0, PixelFormat? pixelFormat = null, BitmapEncoder encoder = null)
         {
-            var loadedStrokes = LoadSignatureStrokesFromFile(strokesFilePath);
+            var loadedStrokes = LoadSignatureStrokesFromFile(strokesFilePath) ?? throw new FileNotFoundException("Signature strokes file not found.", strokesFilePath);
             return GetBitmapStreamFromStrokes(loadedStrokes, ref pixelWidth, ref pixelHeight, dpiX, dpiY, pixelFormat, encoder);
         }
 
@@ -99,12 +99,15 @@ namespace EasyPDF.Services
             }
             // Calculate the width and height of the strokes
             double strokeWidth = maxX - minX;
-            // A single point or a straight line gives 0 here, and the following division then
-            // yields infinity.
+            // A straight line gives 0 here, and its division then yields infinity, so the other
+            // direction sets the scale.
             double strokeHeight = maxY - minY;
 
-            // Calculate the scale factor to fit the strokes within the target image size
+            // Calculate the scale factor to fit the strokes within the target image size; a single
+            // dot has no extent in either direction and keeps its size.
             double scaleFactor = Math.Min((double)pixelWidth / strokeWidth, (double)pixelHeight / strokeHeight);
+            if (double.IsInfinity(scaleFactor))
+                scaleFactor = 1;
 
             // Calculate the margin around the strokes
             double margin = Math.Max(strokes[0].DrawingAttributes.Width, strokes[0].DrawingAttributes.Height);

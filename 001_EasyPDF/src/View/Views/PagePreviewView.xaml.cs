@@ -35,8 +35,10 @@ namespace EasyPDF.View.Views {
 		void OnLoaded(object sender, RoutedEventArgs e) {
 
 			// Keys are caught on the root's preview event so navigation works wherever focus is
-			// inside the window.
+			// inside the window. Loaded can fire again, so each handler is removed before it is
+			// added, and a key runs its command once.
 			var logicalRoot = this.GetLogicalRoot<UIElement>();
+			logicalRoot.PreviewKeyDown       -= this.OnKeyPressed;
 			logicalRoot.PreviewKeyDown       += this.OnKeyPressed;
 
 			// Get AbMessageBox container and corresponding panel
@@ -49,6 +51,7 @@ namespace EasyPDF.View.Views {
 			// handler then dereferences.
 			_abMessageBoxPanel = container?.Content as AbMessageBoxPanel;
 
+			this.PageNoEdit.TextChanged -= this.OnPageNoTextChanged;
 			this.PageNoEdit.TextChanged += this.OnPageNoTextChanged;
 		}
 

@@ -435,9 +435,9 @@ namespace EasyPDF.ViewModel.ViewModels
         private static bool ValidateFileName(string fileName)
         {
             var ext = Path.GetExtension(fileName);
-            // Plain substring test on the pattern list, so an empty extension or a fragment such
-            // as ".jp" also passes.
-            return StringHelper.Contains(@"*.pdf;*.bmp;*.gif;*.jpg;*.jpeg;*.png;*.tif;*.tiff", ext, StringComparison.OrdinalIgnoreCase);
+            // The extension must match one whole "*.ext;" entry, so an empty extension (a folder or
+            // a file without one) or a fragment such as ".jp" does not pass.
+            return StringHelper.Contains(@"*.pdf;*.bmp;*.gif;*.jpg;*.jpeg;*.png;*.tif;*.tiff;", "*" + ext + ";", StringComparison.OrdinalIgnoreCase);
         }
     }
 }

@@ -683,7 +683,7 @@ namespace EasyPDF.ViewModel.ViewModels
                 loadState == DocumentLoadState.Unloaded ||
                 IsModified)
             {
-                if (IsModified)
+                if (IsModified && !IsInUse())
                 {
                     // A modified document waits for the user's answer. The prompt gets the current
                     // actions, and nothing is done directly here because the helper resets
@@ -1000,7 +1000,7 @@ namespace EasyPDF.ViewModel.ViewModels
         /// <summary>
         /// Setting IsSelected inside this method raises OnPagePropertyChanged again, and
         /// _processingPageClick stops that from recursing. A range is selected only when Shift is
-        /// held and a different page was clicked before.
+        /// held and a different page of this document was clicked before.
         /// </summary>
         private void OnPageClicked(IPage page)
         {
@@ -1018,7 +1018,7 @@ namespace EasyPDF.ViewModel.ViewModels
                 return;
             }
 
-            if (previousClickedPage == null || previousClickedPage == _lastClickedPage)
+            if (previousClickedPage == null || previousClickedPage == _lastClickedPage || !Pages.Contains(previousClickedPage))
             {
                 return;
             }
