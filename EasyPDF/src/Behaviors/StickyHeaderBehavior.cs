@@ -52,10 +52,10 @@ namespace EasyPDF.Behaviors
             // Translation that moves the header from its untransformed position back to y = 0.
             var deltaY = firstVisibleHeaderTransformOffset - firstVisibleHeaderYOffset;
 
-            var firstVisibleHeaderXIndex = headers.IndexOf(firstVisibleHeader);
-            if (firstVisibleHeaderXIndex + 1 < headers.Count)
+            var firstVisibleHeaderIndex = headers.IndexOf(firstVisibleHeader);
+            if (firstVisibleHeaderIndex + 1 < headers.Count)
             {
-                nextHeader = headers.ElementAt(firstVisibleHeaderXIndex + 1);
+                nextHeader = headers.ElementAt(firstVisibleHeaderIndex + 1);
                 nextHeaderYOffset = GetYOffset(nextHeader);
             }
 

@@ -58,29 +58,29 @@ namespace EasyPDF.Behaviors
 
             var scrollViewerRenderHeight = AssociatedObject.RenderSize.Height;
 
-            foreach (var sticktUIElement in elements)
+            foreach (var stickyUIElement in elements)
             {
                 // The parent's position and visible height are measured, so a non-FrameworkElement
                 // parent can't be handled.
-                if (!(sticktUIElement.Parent is FrameworkElement))
+                if (!(stickyUIElement.Parent is FrameworkElement))
                 {
                     throw new InvalidOperationException("Parent of sticky UIElement must be FrameworkElement!");
                 }
 
                 // Get the current vertical offset applied to the sticky UIElement
-                var yUnOffset = (sticktUIElement.RenderTransform as TranslateTransform)?.Y ?? 0;
+                var yUnOffset = (stickyUIElement.RenderTransform as TranslateTransform)?.Y ?? 0;
                 // Compute the vertical offset that would be needed to keep the sticky UIElement in a sticky position
-                var yOffsetNeeded = GetElementBottomY(sticktUIElement) - yUnOffset;
-                var parentYOffsetNeeded = GetElementBottomY((FrameworkElement) sticktUIElement.Parent);
+                var yOffsetNeeded = GetElementBottomY(stickyUIElement) - yUnOffset;
+                var parentYOffsetNeeded = GetElementBottomY((FrameworkElement) stickyUIElement.Parent);
 
                 // Negative when the element's untransformed bottom lies below the viewport; for
                 // example, a viewport height of 400 and a bottom at 450 give a lift of -50.
                 var liftAmount = scrollViewerRenderHeight - yOffsetNeeded;
                 var parentLiftAmount = scrollViewerRenderHeight - parentYOffsetNeeded;
 
-                var uiElementHeightAndMargin = sticktUIElement.ActualHeight + sticktUIElement.Margin.Bottom;
+                var uiElementHeightAndMargin = stickyUIElement.ActualHeight + stickyUIElement.Margin.Bottom;
 
-                var parentVisibleHeight = ElementVisibleHeight((FrameworkElement) sticktUIElement.Parent);
+                var parentVisibleHeight = ElementVisibleHeight((FrameworkElement) stickyUIElement.Parent);
 
                 // Pins only while the parent extends past the bottom and still shows more height
                 // than the element plus its bottom margin, so the element never slides above its
@@ -89,23 +89,23 @@ namespace EasyPDF.Behaviors
                 {
                     if (liftAmount < 0)
                     {
-                        if (!(sticktUIElement.RenderTransform is TranslateTransform))
+                        if (!(stickyUIElement.RenderTransform is TranslateTransform))
                         {
-                            sticktUIElement.RenderTransform = new TranslateTransform();
+                            stickyUIElement.RenderTransform = new TranslateTransform();
                         }
 
-                        ((TranslateTransform) sticktUIElement.RenderTransform).Y = liftAmount;
+                        ((TranslateTransform) stickyUIElement.RenderTransform).Y = liftAmount;
                     }
 
                     // Reads the transform again because a pass with lift 0 or more leaves any
                     // earlier translation in place.
-                    yUnOffset = (sticktUIElement.RenderTransform as TranslateTransform)?.Y ?? 0;
-                    SetIsPinned(sticktUIElement, yUnOffset != 0d);
+                    yUnOffset = (stickyUIElement.RenderTransform as TranslateTransform)?.Y ?? 0;
+                    SetIsPinned(stickyUIElement, yUnOffset != 0d);
                 }
                 else
                 {
-                    sticktUIElement.RenderTransform = null;
-                    SetIsPinned(sticktUIElement, false);
+                    stickyUIElement.RenderTransform = null;
+                    SetIsPinned(stickyUIElement, false);
                 }
             }
         }

@@ -10,7 +10,7 @@ namespace EasyPDF.Helpers
     internal static class DragDropHelper
     {
         /// <summary>
-        /// This helper retrieves the items from <see cref="Gong_Wpf_DragDrop.DragEventArgs"/> / <see cref="Gong_Wpf_DragDrop.DropInfo"/>.
+        /// This helper retrieves the items from <see cref="System.Windows.DragEventArgs"/> / <see cref="GongSolutions.Wpf.DragDrop.DropInfo"/>.
         /// <paramref name="data"/>. It returns <c>true</c> if the dragged DataObject can be casted to
         /// <see cref="IEnumerable"/> or if it can be casted to <typeparamref name="T"/>.
         /// Otherwise it returns <c>false</c>.So we don't handle anything else than those two types in

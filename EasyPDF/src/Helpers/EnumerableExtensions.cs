@@ -18,8 +18,8 @@ namespace EasyPDF.Helpers
             if (source == null) throw new ArgumentNullException(nameof(source));
 
             // Optimization for ICollection
-            if (source is System.Collections.ICollection genericCollection)
-                return genericCollection.Count >= count;
+            if (source is System.Collections.ICollection collection)
+                return collection.Count >= count;
 
             // Counting stops early, so an infinite sequence is safe. At the end, for example, a
             // count of 0 on an empty sequence gives c == 0, which is true.

@@ -186,14 +186,14 @@ namespace EasyPDF.Services
                     int logoHeightMax = (int)(150 * additionalContent.Height / mmPerInch);
 
                     using var imageStream = additionalContent.GetBitmapContent(logoWidthMax, logoHeightMax, 96, 96);
-                    using var imagey = XImage.FromStream(imageStream);
+                    using var image = XImage.FromStream(imageStream);
 
                     double startX = XUnit.FromMillimeter(additionalContent.Left).Point;
                     double startY = XUnit.FromMillimeter(additionalContent.Top).Point;
                     double maxWidth = XUnit.FromMillimeter(additionalContent.Width).Point;
                     double maxHeight = XUnit.FromMillimeter(additionalContent.Height).Point;
 
-                    gfx.DrawImage(imagey, startX, startY, maxWidth, maxHeight);
+                    gfx.DrawImage(image, startX, startY, maxWidth, maxHeight);
                 }
             }
             if (saveWithPassword)

@@ -113,11 +113,11 @@ namespace EasyPDF.Services
                 int logoStartX = (int)(dpi * additionalContent.Left / mmPerInch);
                 int logoStartY = (int)(dpi * additionalContent.Top / mmPerInch);
 
-                Stream xmlPictureStream = additionalContent.GetBitmapContent(logoWidthMax, logoHeightMax, dpi, dpi);
+                Stream pictureStream = additionalContent.GetBitmapContent(logoWidthMax, logoHeightMax, dpi, dpi);
                 BitmapImage bitmapImage = new();
 
                 bitmapImage.BeginInit();
-                bitmapImage.StreamSource = xmlPictureStream;
+                bitmapImage.StreamSource = pictureStream;
                 bitmapImage.EndInit();
 
                 WriteableBitmap logoBitmap = new WriteableBitmap(bitmapImage);
@@ -133,34 +133,34 @@ namespace EasyPDF.Services
 
                 for (int i = 0; i < logoPixels.Length; i++)
                 {
-                    byte charlieA = (byte)((logoPixels[i] >> 24) & 0xFF);
-                    byte charlieR = (byte)((logoPixels[i] >> 16) & 0xFF);
-                    byte charlieG = (byte)((logoPixels[i] >> 8) & 0xFF);
-                    byte charlieB = (byte)(logoPixels[i] & 0xFF);
+                    byte logoA = (byte)((logoPixels[i] >> 24) & 0xFF);
+                    byte logoR = (byte)((logoPixels[i] >> 16) & 0xFF);
+                    byte logoG = (byte)((logoPixels[i] >> 8) & 0xFF);
+                    byte logoB = (byte)(logoPixels[i] & 0xFF);
 
-                    byte bravoA = (byte)((backgroundPixels[i] >> 24) & 0xFF);
-                    byte bravoR = (byte)((backgroundPixels[i] >> 16) & 0xFF);
-                    byte bravoG = (byte)((backgroundPixels[i] >> 8) & 0xFF);
-                    byte bravoB = (byte)(backgroundPixels[i] & 0xFF);
+                    byte backgroundA = (byte)((backgroundPixels[i] >> 24) & 0xFF);
+                    byte backgroundR = (byte)((backgroundPixels[i] >> 16) & 0xFF);
+                    byte backgroundG = (byte)((backgroundPixels[i] >> 8) & 0xFF);
+                    byte backgroundB = (byte)(backgroundPixels[i] & 0xFF);
 
                     // Porter-Duff source-over operator: "Cs + (1 - As) * Cd", see https://developer.mozilla.org/en-US/docs/Web/API/CanvasRenderingContext2D/globalCompositeOperation
-                    byte deltaA = (byte)(charlieA + ((bravoA * (255 - charlieA)) / 255));
+                    byte blendedA = (byte)(logoA + ((backgroundA * (255 - logoA)) / 255));
 
                     // When the new alpha is zero, both pixels are fully transparent, so the logo
                     // pixel is copied and division by zero is avoided.
-                    if (deltaA > 0)
+                    if (blendedA > 0)
                     {
                         // The colour is weighted by each alpha and then divided by the new alpha.
                         // This un-premultiplies the result.
-                        byte deltaR = (byte)(((charlieR * charlieA) + (bravoR * bravoA * (255 - charlieA) / 255)) / deltaA);
-                        byte deltaG = (byte)(((charlieG * charlieA) + (bravoG * bravoA * (255 - charlieA) / 255)) / deltaA);
-                        byte deltaB = (byte)(((charlieB * charlieA) + (bravoB * bravoA * (255 - charlieA) / 255)) / deltaA);
+                        byte blendedR = (byte)(((logoR * logoA) + (backgroundR * backgroundA * (255 - logoA) / 255)) / blendedA);
+                        byte blendedG = (byte)(((logoG * logoA) + (backgroundG * backgroundA * (255 - logoA) / 255)) / blendedA);
+                        byte blendedB = (byte)(((logoB * logoA) + (backgroundB * backgroundA * (255 - logoA) / 255)) / blendedA);
 
-                        logoPixels[i] = (deltaA << 24) | (deltaR << 16) | (deltaG << 8) | deltaB;
+                        logoPixels[i] = (blendedA << 24) | (blendedR << 16) | (blendedG << 8) | blendedB;
                     }
                     else
                     {
-                        logoPixels[i] = (charlieA << 24) | (charlieR << 16) | (charlieG << 8) | charlieB;
+                        logoPixels[i] = (logoA << 24) | (logoR << 16) | (logoG << 8) | logoB;
                     }                    
                 }
 

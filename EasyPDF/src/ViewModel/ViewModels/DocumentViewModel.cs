@@ -585,17 +585,17 @@ namespace EasyPDF.ViewModel.ViewModels
         /// </summary>
         private async Task PerformPageInsert(IEnumerable<IPage> srcPages, int insertAt)
         {
-            var srcPagesUnqiue = await CheckForDuplicatePages(srcPages, this);
+            var srcPagesUnique = await CheckForDuplicatePages(srcPages, this);
 
-            if (!srcPagesUnqiue.Any())
+            if (!srcPagesUnique.Any())
             {
                 return;
             }
 
-            _telemetryDataCollector.RecordEvent("page", "move.drop", "pageCount", srcPagesUnqiue.Count());
+            _telemetryDataCollector.RecordEvent("page", "move.drop", "pageCount", srcPagesUnique.Count());
 
             // Inserting in reverse at a fixed index keeps the pages in source order.
-            foreach (var p in srcPagesUnqiue.Reverse())
+            foreach (var p in srcPagesUnique.Reverse())
             {
                 Pages.Insert(insertAt, p);
             }
@@ -919,18 +919,18 @@ namespace EasyPDF.ViewModel.ViewModels
 
             if (targetDocument.Pages.Any(targetPage => sourcePages.Any(sourcePage => targetPage.IsSameSource(sourcePage))))
             {
-                var userReuslt = await _userPromptService.AskUserToConfirm<bool>(
+                var userResult = await _userPromptService.AskUserToConfirm<bool>(
                     UserPromptTexts.FromBaseResource(
                         ".SkipDupesOnCopy",
                         yesCaptionKey: ".SkipDupesOnCopy.SkipDupes.Caption",
                         noCaptionKey: ".SkipDupesOnCopy.AddAll.Caption"),
                     new UserConfirmationArgs(true, (Accessor<bool>)null, null, true, false));
 
-                if (userReuslt == null)
+                if (userResult == null)
                 {
                     return Enumerable.Empty<IPage>(); // Cancelled by user
                 }
-                else if (userReuslt == true)
+                else if (userResult == true)
                 {
                     filterPredicate = p => !targetDocument.Pages.Any(targetPage => p.IsSameSource(targetPage));
                 }
