@@ -5,6 +5,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using AbLog.Commons.Interfaces;
 using EasyPDF.Interfaces;
+using EasyPDF.Model;
 
 namespace EasyPDF.Helpers
 {
@@ -36,7 +37,7 @@ namespace EasyPDF.Helpers
                 document = page.SourceDocument;
                 pageIndex = (int)page.SourceIndex;
 
-                var bmp = pageRenderer.RenderPageForExport(document.File.FullName, pageIndex, 96, page.AdditionalContent);
+                var bmp = pageRenderer.RenderPageForExport(document.File.FullName, pageIndex, Constants.DefaultPNGExportDPI, page.AdditionalContent);
 
                 // Rotate if required
                 int rot = page.Rotation;

@@ -6,6 +6,7 @@ using Easy.MessageHub;
 using EasyPDF.Interfaces;
 using EasyPDF.Model.Enums;
 using EasyPDF.Model.Messages;
+using EasyPDF.Services.Telemetry;
 
 namespace EasyPDF.Services
 {
@@ -39,7 +40,7 @@ namespace EasyPDF.Services
             }
 			// Only additions are recorded, reporting the session's maximum document count.
 			if(e.Action == NotifyCollectionChangedAction.Add)
-				_telemetryDataCollector?.RecordEvent("session", "totalDocuments", "maxCount", AllDocuments.Count, (col) => col.Max());
+				_telemetryDataCollector?.RecordEvent(EventCategory.Session, "totalDocuments", "maxCount", AllDocuments.Count, (col) => col.Max());
 		}
 
 	}

@@ -2,6 +2,7 @@ using AbLog.Commons.Interfaces;
 using EasyPDF.Helpers;
 using EasyPDF.Interfaces;
 using EasyPDF.Model;
+using EasyPDF.Services.Telemetry;
 using System;
 using System.Linq;
 
@@ -71,7 +72,7 @@ namespace EasyPDF.Services
                 catch (Exception ex2)
                 {
                     _log?.Warn("Error loading pages from proxy document w/PDFSharp. Falling back to PDFiumSharpDocumentLoader...", ex2);
-                    _telemetryDataCollector?.RecordEvent("document", "import.pdfsharpfail");
+                    _telemetryDataCollector?.RecordEvent(EventCategory.Document, "import.pdfsharpfail");
                     result = _pdfiumSharpDocumentLoader.Value.LoadPagesFromFile(document, password);
                 }
             }

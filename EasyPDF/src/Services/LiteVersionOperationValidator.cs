@@ -6,6 +6,7 @@ using AbLanguage;
 
 using EasyPDF.Helpers;
 using EasyPDF.Interfaces;
+using EasyPDF.Services.Telemetry;
 
 using AbDefault.View;
 using AbDefault.View.Controls.TipScreen;
@@ -63,7 +64,7 @@ namespace EasyPDF.Services
                 subConcern = "pageRotation";
                 allowed = false;
                 abort = !allowed;
-                _telemetryDataCollector.RecordEvent("limitation", subConcern, "limit", 0);
+                _telemetryDataCollector.RecordEvent(EventCategory.Limitation, subConcern, "limit", 0);
                 return !allowed;
             }
 
@@ -98,7 +99,7 @@ namespace EasyPDF.Services
 
             if (!allowed)
             {
-                _telemetryDataCollector.RecordEvent("limitation", subConcern, "limit", limit);
+                _telemetryDataCollector.RecordEvent(EventCategory.Limitation, subConcern, "limit", limit);
             }
             return !allowed;
         }

@@ -6,6 +6,7 @@ using AbLog.Commons.Interfaces;
 
 using EasyPDF.Helpers;
 using EasyPDF.Interfaces;
+using EasyPDF.Services.Telemetry;
 
 namespace EasyPDF.Services
 {
@@ -61,7 +62,7 @@ namespace EasyPDF.Services
             }
 
             _log?.Info($"Deleting selected pages...");
-            _telemetryDataCollector.RecordEvent("page", "delete", "pageCount", selectedPagesCopy.Count);
+            _telemetryDataCollector.RecordEvent(EventCategory.Page, "delete", "pageCount", selectedPagesCopy.Count);
 
             PageDeletionHistory history = GetPageDeletionHistory(document);
 
@@ -93,7 +94,7 @@ namespace EasyPDF.Services
             {
                 _log?.Info($"Restoring deleted pages snapshot...");
                 PageDeletionSnapshot snapshot = history.Pop();
-                _telemetryDataCollector.RecordEvent("page", "undelete", "pageCount", snapshot.Count);
+                _telemetryDataCollector.RecordEvent(EventCategory.Page, "undelete", "pageCount", snapshot.Count);
 
                 // Re-inserting pages at their original indices works only in ascending order. Each
                 // lower page must already be back before the next one goes in. An index past the

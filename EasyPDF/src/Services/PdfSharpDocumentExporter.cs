@@ -182,10 +182,10 @@ namespace EasyPDF.Services
                 {
                     // The overlay bitmap is requested at 150 dpi, then drawn into its millimetre
                     // box converted to points.
-                    int logoWidthMax = (int)(150 * additionalContent.Width / mmPerInch);
-                    int logoHeightMax = (int)(150 * additionalContent.Height / mmPerInch);
+                    int logoWidthMax = (int)(Constants.DefaultPDFExportDPI * additionalContent.Width / mmPerInch);
+                    int logoHeightMax = (int)(Constants.DefaultPDFExportDPI * additionalContent.Height / mmPerInch);
 
-                    using var imageStream = additionalContent.GetBitmapContent(logoWidthMax, logoHeightMax, 96, 96);
+                    using var imageStream = additionalContent.GetBitmapContent(logoWidthMax, logoHeightMax, Constants.DefaultRenderDPI, Constants.DefaultRenderDPI);
                     using var image = XImage.FromStream(imageStream);
 
                     double startX = XUnit.FromMillimeter(additionalContent.Left).Point;

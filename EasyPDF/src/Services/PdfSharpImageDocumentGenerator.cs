@@ -7,6 +7,7 @@ using PdfSharp.Pdf.IO;
 using PdfSharp.Drawing;
 using EasyPDF.Interfaces;
 using EasyPDF.Helpers;
+using EasyPDF.Services.Telemetry;
 using System.Linq;
 using System.Text;
 using System.Windows.Media;
@@ -71,7 +72,7 @@ namespace EasyPDF.Services
                         Directory.CreateDirectory(targetFolder);
                         pdfDocument.Save(outputFileName);
 
-                        _telemetryDataCollector?.RecordEvent("document", "import.images", "imageCount", pageCount);
+                        _telemetryDataCollector?.RecordEvent(EventCategory.Document, "import.images", "imageCount", pageCount);
                         return true;
                     }
                     

@@ -44,7 +44,7 @@ namespace EasyPDF.Services
         /// <param name="password">The password of the source document.</param>
         /// <returns></returns>
         /// <exception cref="PdfLoadingException"></exception>
-        public BitmapSource RenderPage(string sourceFileName, int pageIndex, uint maxPixelWidth, uint maxPixelHeight, double dpi = 96, string? password = null)
+        public BitmapSource RenderPage(string sourceFileName, int pageIndex, uint maxPixelWidth, uint maxPixelHeight, double dpi = Constants.DefaultRenderDPI, string? password = null)
         {
             // The password only counts on the first call for a path. Later calls reuse the cached
             // document and ignore it.

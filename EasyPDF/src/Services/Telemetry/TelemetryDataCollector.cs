@@ -74,7 +74,7 @@ namespace EasyPDF.Services.Telemetry
         public void RecordExceptionEvent(Exception e, bool handled = false)
         {
             // The value is 1 for handled and 0 for unhandled exceptions.
-            RecordEvent("exception", e.GetType().ToString(), "handled", (handled ? 1 : 0), nonInteractive: true);
+            RecordEvent(EventCategory.Exception, e.GetType().ToString(), "handled", (handled ? 1 : 0), nonInteractive: true);
         }
 
         /// <summary>

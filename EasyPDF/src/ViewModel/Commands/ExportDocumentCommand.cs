@@ -7,6 +7,7 @@ using AbLog.Commons.Interfaces;
 using EasyPDF.Helpers;
 using EasyPDF.Interfaces;
 using EasyPDF.Model;
+using EasyPDF.Services.Telemetry;
 using Microsoft.Win32;
 
 namespace EasyPDF.ViewModel.Commands
@@ -81,7 +82,7 @@ namespace EasyPDF.ViewModel.Commands
                 return;
             }
 
-            _telemetryDataCollector.RecordEvent("document", withPassword ? "export.password" : "export", "sourceCount", result.SourceDocumentCount);
+            _telemetryDataCollector.RecordEvent(EventCategory.Document, withPassword ? "export.password" : "export", "sourceCount", result.SourceDocumentCount);
 
             if (await _userPromptService.AskUserToConfirmFromResource(".ViewAfterExport", false,
                     () => _appSettings.ViewAfterExport, () => _appSettings.ViewAfterExportDSA) == true)

@@ -20,6 +20,7 @@ using System.Windows;
 using System.Windows.Input;
 using AbGui.Controls.Dialogs.AbMessageBox;
 using EasyPDF.View.Views;
+using EasyPDF.Services.Telemetry;
 
 namespace EasyPDF.ViewModel.ViewModels
 {
@@ -255,13 +256,13 @@ namespace EasyPDF.ViewModel.ViewModels
             if (document.DocumentPool != this)
             {
                 // Document dropped from another pool
-                _telemetryDataCollector.RecordEvent("document", "moveToPool.drop");
+                _telemetryDataCollector.RecordEvent(EventCategory.Document, "moveToPool.drop");
             }
 
             document.DocumentPool = this;
             if (dropInfo.TargetCollection != null)
             {
-                _telemetryDataCollector.RecordEvent("document", "reorder.drop");
+                _telemetryDataCollector.RecordEvent(EventCategory.Document, "reorder.drop");
                 var oldIndex = Documents.IndexOf(document);
                 var newIndex = dropInfo.InsertIndex;
                 if (oldIndex < newIndex)
@@ -278,7 +279,7 @@ namespace EasyPDF.ViewModel.ViewModels
         private async Task HandleFileDrop(DataObject data)
         {
             var fileNames = data.GetFileDropList().Cast<string>();
-            _telemetryDataCollector.RecordEvent("document", "import.drop", "documentCount", fileNames.Count());
+            _telemetryDataCollector.RecordEvent(EventCategory.Document, "import.drop", "documentCount", fileNames.Count());
             await ImportDocuments(fileNames);
         }
 
@@ -411,7 +412,7 @@ namespace EasyPDF.ViewModel.ViewModels
             if (_operationValidator.IsOperationAllowed(Operation.AddNewDocument))
             {
                 // Passes a session counter that starts at zero and counts the items in its list.
-                _telemetryDataCollector.RecordEvent("document", "create", "sessionCount", 0, list => list.Count(), "");
+                _telemetryDataCollector.RecordEvent(EventCategory.Document, "create", "sessionCount", 0, list => list.Count(), "");
                 newDocument = _documentFactory.Invoke(false);
                 _log?.Info("Adding blank document to pool...");
                 AddDocument(newDocument);

@@ -6,6 +6,7 @@ using EasyPDF.Helpers;
 using EasyPDF.Interfaces;
 using EasyPDF.Model;
 using EasyPDF.ViewModel.Commands;
+using EasyPDF.Services.Telemetry;
 using GongSolutions.Wpf.DragDrop;
 using Ookii.Dialogs.Wpf;
 using System;
@@ -280,7 +281,7 @@ namespace EasyPDF.ViewModel.ViewModels
             RevealCommand = new RelayCommand(o =>
             {
                 Reveal();
-                _telemetryDataCollector.RecordEvent("document", "navigate.sidebar");
+                _telemetryDataCollector.RecordEvent(EventCategory.Document, "navigate.sidebar");
             });
             SelectionChangedCommand = new RelayCommand(SelectionChanged);
             StartEditingNameCommand = new RelayCommand(
@@ -345,8 +346,8 @@ namespace EasyPDF.ViewModel.ViewModels
 
             if (!reloading && !result.DeferredToProxy)
             {
-                _telemetryDataCollector?.RecordEvent("document", $"load-v{result.PdfVersion}");
-                _telemetryDataCollector?.RecordEvent("document", "import", "maxPageCount", Pages.Count, Enumerable.Max, "pageCount");
+                _telemetryDataCollector?.RecordEvent(EventCategory.Document, $"load-v{result.PdfVersion}");
+                _telemetryDataCollector?.RecordEvent(EventCategory.Document, "import", "maxPageCount", Pages.Count, Enumerable.Max, "pageCount");
             }
 
             // Loading adds pages, and the collection handler marks the document dirty, so the flag
@@ -366,7 +367,7 @@ namespace EasyPDF.ViewModel.ViewModels
             if (LoadState >= DocumentLoadState.Unloaded)
             {
                 _log?.Info($"Restoring document...");
-                _telemetryDataCollector.RecordEvent("document", "restore");
+                _telemetryDataCollector.RecordEvent(EventCategory.Document, "restore");
 
                 if (documentPool == null)
                 {
@@ -451,7 +452,7 @@ namespace EasyPDF.ViewModel.ViewModels
                     return;
                 }
 
-                _telemetryDataCollector.RecordEvent("page", "copy.drop", "pageCount", srcPages.Count());
+                _telemetryDataCollector.RecordEvent(EventCategory.Page, "copy.drop", "pageCount", srcPages.Count());
             }
 
             HandlePageDrop(dropInfo, srcPages, fromIndex);
@@ -466,7 +467,7 @@ namespace EasyPDF.ViewModel.ViewModels
         {
             var srcPages = doc.Pages;
 
-            _telemetryDataCollector.RecordEvent("document", "copyPages.drop");
+            _telemetryDataCollector.RecordEvent(EventCategory.Document, "copyPages.drop");
 
             // Don't allow moving a complete document onto another:
             dropInfo.Effects &= ~DragDropEffects.Move;
@@ -563,7 +564,7 @@ namespace EasyPDF.ViewModel.ViewModels
         /// </summary>
         private void PerformPageReorder(IEnumerable<IPage> srcPages, int insertAt)
         {
-            _telemetryDataCollector.RecordEvent("page", "reorder.drop", "pageCount", srcPages.Count());
+            _telemetryDataCollector.RecordEvent(EventCategory.Page, "reorder.drop", "pageCount", srcPages.Count());
             foreach (var p in srcPages.Reverse())
             {
 
@@ -592,7 +593,7 @@ namespace EasyPDF.ViewModel.ViewModels
                 return;
             }
 
-            _telemetryDataCollector.RecordEvent("page", "move.drop", "pageCount", srcPagesUnique.Count());
+            _telemetryDataCollector.RecordEvent(EventCategory.Page, "move.drop", "pageCount", srcPagesUnique.Count());
 
             // Inserting in reverse at a fixed index keeps the pages in source order.
             foreach (var p in srcPagesUnique.Reverse())
@@ -711,7 +712,7 @@ namespace EasyPDF.ViewModel.ViewModels
             // part of a full close.
             if (ca == CloseActions.Unload)
             {
-                _telemetryDataCollector.RecordEvent("document", $"unload.{(force == true ? "sidebar" : "header")}");
+                _telemetryDataCollector.RecordEvent(EventCategory.Document, $"unload.{(force == true ? "sidebar" : "header")}");
             }
 
             if (ca.HasFlag(CloseActions.Unload))
@@ -895,7 +896,7 @@ namespace EasyPDF.ViewModel.ViewModels
             }
 
             _log?.Info($"Copying selected pages to document...");
-            _telemetryDataCollector.RecordEvent("page", "copy.menu", "pageCount", srcPages.Count());
+            _telemetryDataCollector.RecordEvent(EventCategory.Page, "copy.menu", "pageCount", srcPages.Count());
 
             var sortedSelectedPages = srcPages.OrderBy(p => Pages.IndexOf(p));
             
@@ -1049,7 +1050,7 @@ namespace EasyPDF.ViewModel.ViewModels
                     }
                 );
 
-                _telemetryDataCollector.RecordEvent("document", "selectPages.shiftClick", "pageCount", pageCount);
+                _telemetryDataCollector.RecordEvent(EventCategory.Document, "selectPages.shiftClick", "pageCount", pageCount);
 
             }
             finally
@@ -1064,7 +1065,7 @@ namespace EasyPDF.ViewModel.ViewModels
         private void SelectAllPages(object parameter)
         {
             bool isSelected = parameter?.ToString().Equals("true", StringComparison.OrdinalIgnoreCase) ?? true;
-            _telemetryDataCollector.RecordEvent("document", $"{(isSelected ? "" : "de")}selectAllPages.menu");
+            _telemetryDataCollector.RecordEvent(EventCategory.Document, $"{(isSelected ? "" : "de")}selectAllPages.menu");
 
             var pages = isSelected ? Pages : SelectedPages;
             PerformSelectionChange(

@@ -10,6 +10,7 @@ using AbGui.Controls.Dialogs.AbMessageBox.Interfaces;
 using AbLog.Commons.Interfaces;
 using EasyPDF.Interfaces;
 using EasyPDF.View.Views;
+using EasyPDF.Services.Telemetry;
 
 namespace EasyPDF.ViewModel.ViewModels
 {
@@ -69,7 +70,7 @@ namespace EasyPDF.ViewModel.ViewModels
 			view.DataContext = buyScreen;
 
 			// record telemetry event
-			_telemetryDataCollector.RecordEvent("advertisement", $"{buyScreen.ProductTelemetryName}_banner_clicked");
+			_telemetryDataCollector.RecordEvent(EventCategory.Advertisement, $"{buyScreen.ProductTelemetryName}_banner_clicked");
 
 			// record telemetry event on button clicked
 			if (buyScreen as IAbMessageBoxResultCommand is IAbMessageBoxResultCommand resultCommand)
@@ -82,7 +83,7 @@ namespace EasyPDF.ViewModel.ViewModels
 						{
 							// Only the OK result counts as a buy click, so cancel and close never
 							// record this event.
-							_telemetryDataCollector.RecordEvent("advertisement", $"{buyScreen.ProductTelemetryName}_buy_button_clicked");
+							_telemetryDataCollector.RecordEvent(EventCategory.Advertisement, $"{buyScreen.ProductTelemetryName}_buy_button_clicked");
 						}
 					};
 			}

@@ -22,6 +22,7 @@ using EasyPDF.Interfaces;
 using EasyPDF.Model;
 using EasyPDF.Model.Enums;
 using EasyPDF.View.Views;
+using EasyPDF.Services.Telemetry;
 using Microsoft.Win32;
 using static EasyPDF.Helpers.UserPromptServiceHelper;
 using Image = System.Windows.Controls.Image;
@@ -242,8 +243,8 @@ namespace EasyPDF.ViewModel.ViewModels
 			ShowProBadge = appInformation.Purpose == Purpose.Evaluation;
 
 			// set up commands
-			RotateClockwiseCommand = new RelayCommand(o => Rotation += 90, o => CanRotatePage);
-			RotateCounterClockwiseCommand = new RelayCommand(o => Rotation -= 90, o => CanRotatePage);
+			RotateClockwiseCommand = new RelayCommand(o => Rotation += Constants.RotationStep, o => CanRotatePage);
+			RotateCounterClockwiseCommand = new RelayCommand(o => Rotation -= Constants.RotationStep, o => CanRotatePage);
 			FirstPageCommand = new RelayCommand(o => CurrentPageNo = FirstPageNo, o => CurrentPageNo > FirstPageNo);
 			PreviousPageCommand = new RelayCommand(o => CurrentPageNo--, o => CurrentPageNo > FirstPageNo);
 			NextPageCommand = new RelayCommand(o => CurrentPageNo++, o => CurrentPageNo < LastPageNo);
@@ -259,7 +260,7 @@ namespace EasyPDF.ViewModel.ViewModels
 		/// <inheritdoc />
 		public void PreviewPage(IDocument document, int pageNo)
 		{
-			_telemetryDataCollector.RecordEvent("page", "preview", "pageIndex", pageNo);
+			_telemetryDataCollector.RecordEvent(EventCategory.Page, "preview", "pageIndex", pageNo);
 
 			FirstPageNo = 1;
 			LastPageNo = document.Pages.Count;
@@ -309,7 +310,7 @@ namespace EasyPDF.ViewModel.ViewModels
 
 		private void TrackNavigation()
 		{
-			_telemetryDataCollector.RecordEvent("session", "navigatePreview", "sessionCount", 1d, list => list.Count());
+			_telemetryDataCollector.RecordEvent(EventCategory.Session, "navigatePreview", "sessionCount", 1d, list => list.Count());
 		}
 
 		private void SetPropertyAndUpdateRenderedPage<T>(ref T _storage, T value, [CallerMemberName] string propertyName = null)
@@ -338,7 +339,7 @@ namespace EasyPDF.ViewModel.ViewModels
 			try
 			{
 				RenderedPage = sourceDoc != null
-								   ? _pageRenderer.RenderPage(filePath, (int)pageIndex, upscaledMaximumDimension, upscaledMaximumDimension, 96d, sourceDoc.Password)
+								   ? _pageRenderer.RenderPage(filePath, (int)pageIndex, upscaledMaximumDimension, upscaledMaximumDimension, Constants.DefaultRenderDPI, sourceDoc.Password)
 								   : null;
 			}
 			catch (Exception e)
@@ -366,7 +367,7 @@ namespace EasyPDF.ViewModel.ViewModels
 				var source = new BitmapImage();
 				source.BeginInit();
 				// 297 x 38 at 96 dpi is the fixed pixel size of the preview thumbnail.
-				source.StreamSource = _nextSignatureContent.GetBitmapContent(297, 38, 96, 96);
+				source.StreamSource = _nextSignatureContent.GetBitmapContent(297, 38, Constants.DefaultRenderDPI, Constants.DefaultRenderDPI);
 				source.EndInit();
 				CurrentSignaturePreview = new Image { Source = source };
 			}

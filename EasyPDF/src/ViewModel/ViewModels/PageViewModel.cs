@@ -8,6 +8,7 @@ using AbDefault;
 using AbLanguage.Model;
 using EasyPDF.Helpers;
 using EasyPDF.Interfaces;
+using EasyPDF.Model;
 using EasyPDF.Model.Enums;
 
 namespace EasyPDF.ViewModel.ViewModels
@@ -60,7 +61,7 @@ namespace EasyPDF.ViewModel.ViewModels
 			{
 				// The value is rounded to a multiple of 90; a change clears the cached thumbnail
 				// so it is rendered again.
-				if (SetProperty(ref _rotation, MathHelper.RoundToStep(value, 90)))
+				if (SetProperty(ref _rotation, MathHelper.RoundToStep(value, Constants.RotationStep)))
 				{
 					_thumbnail = null;
 					InvokePropertyChanged(nameof(Thumbnail));

@@ -1,6 +1,7 @@
 using AlbeLix.Commands;
 using AlbeLix.ViewModels;
 using EasyPDF.Interfaces;
+using EasyPDF.Services.Telemetry;
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -72,7 +73,7 @@ namespace EasyPDF.ViewModel.ViewModels
             // touched here.
             document.DocumentPool = targetDocumentPool;
 
-            _telemetryDataCollector.RecordEvent("document", "moveToPool.menu", "offset", offset);
+            _telemetryDataCollector.RecordEvent(EventCategory.Document, "moveToPool.menu", "offset", offset);
 
             return targetDocumentPool;
         }
