@@ -32,10 +32,10 @@ namespace EasyPDF.Helpers
 
             //NOTE: Based on http://stackoverflow.com/a/340454.
 
-            Uri relativeToUri = new Uri(relativeTo.EnsureTrailingSeparator(default(bool?)));
+            Uri relativeToUri = new Uri(relativeTo.EnsureTrailingSeparator());
             // A trailing separator makes Uri treat the path as a folder, so relative results are
             // computed against its contents.
-            Uri pathUri = new Uri(path.EnsureTrailingSeparator(default(bool?)));
+            Uri pathUri = new Uri(path.EnsureTrailingSeparator());
             // Paths with different schemes, such as a file and a web address, cannot be related,
             // so the input comes back unchanged.
             if (relativeToUri.Scheme != pathUri.Scheme)

@@ -32,11 +32,11 @@ namespace EasyPDF.Services
         {
 			if (AllDocuments.Any())
 			{
-                _messageHub.Publish<SelectView>(new SelectView((AvailableView.Main)));
+                _messageHub.Publish<SelectView>(new SelectView(AvailableView.Main));
 			}
 			else
             {
-                _messageHub.Publish<SelectView>(new SelectView((AvailableView.Start)));
+                _messageHub.Publish<SelectView>(new SelectView(AvailableView.Start));
             }
 			// Only additions are recorded, reporting the session's maximum document count.
 			if(e.Action == NotifyCollectionChangedAction.Add)

@@ -24,8 +24,7 @@ namespace EasyPDF.Services
 
         public bool IsOperationAllowed(Operation operation, object data = null)
         {
-            bool b;
-            return IsOperationAllowed(operation, out b, data);
+            return IsOperationAllowed(operation, out _, data);
         }
 
         /// <summary>

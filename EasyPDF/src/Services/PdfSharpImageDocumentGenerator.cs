@@ -63,8 +63,7 @@ namespace EasyPDF.Services
                     {
                         if (string.IsNullOrEmpty(outputFileName))
                         {
-                            string tempDesc = _newDocumentNameProvider.GetUniqueName("EasyPDF.NewImageDocumentBaseName");
-                            outputFileName = Path.Combine(targetFolder, tempDesc);
+                            outputFileName = Path.Combine(targetFolder, _newDocumentNameProvider.GetUniqueName("EasyPDF.NewImageDocumentBaseName"));
                         }
                         
                         // Creates the folder if needed; it is a no-op when the folder already

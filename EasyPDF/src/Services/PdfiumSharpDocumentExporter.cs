@@ -28,7 +28,7 @@ namespace EasyPDF.Services
             using PdfDocument newDoc = new PdfDocument();
             Dictionary<IDocument, PdfDocument> sourceDocuments = new Dictionary<IDocument, PdfDocument>();
             List<string> inaccessibleSourceDocuments = new List<string>();
-            using (WaitCursor _ = new WaitCursor(_log))
+            using (new WaitCursor(_log))
             {
                 _log?.Info($"Assembling {document.Pages.Count} pages to export...");
                 foreach (IPage page in document.Pages)

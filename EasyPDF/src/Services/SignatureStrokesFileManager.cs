@@ -105,7 +105,7 @@ namespace EasyPDF.Services
 
             // Calculate the scale factor to fit the strokes within the target image size; a single
             // dot has no extent in either direction and keeps its size.
-            double scaleFactor = Math.Min((double)pixelWidth / strokeWidth, (double)pixelHeight / strokeHeight);
+            double scaleFactor = Math.Min(pixelWidth / strokeWidth, pixelHeight / strokeHeight);
             if (double.IsInfinity(scaleFactor))
                 scaleFactor = 1;
 

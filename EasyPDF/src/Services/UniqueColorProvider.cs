@@ -73,7 +73,7 @@ namespace EasyPDF.Services
                         yield return ColorHelper.ColorFromHSVA(    
                             25 + h, 
                             rnd.Next(s1, s2) / 100.0,
-                            rnd.Next(v1, v2) / 100.0); ;
+                            rnd.Next(v1, v2) / 100.0);
                     }
                 }
             }

@@ -214,7 +214,7 @@ namespace EasyPDF.ViewModel.ViewModels
                 // then imported like any PDF.
                 if (_imageDocumentGenerator.GenerateDocumentFromImages(imageFiles, folderPath, ref tmpFile))
                 {
-                    var newDoc = (await ImportDocument(tmpFile)).Item2;
+                    var newDoc = (await ImportDocument(tmpFile)).document;
                     if (newDoc != null && doAutoMerge)
                     {
                         docsToMerge.Add(newDoc);

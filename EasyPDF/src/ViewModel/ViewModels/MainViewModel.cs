@@ -73,7 +73,7 @@ namespace EasyPDF.ViewModel.ViewModels
 			_telemetryDataCollector.RecordEvent(EventCategory.Advertisement, $"{buyScreen.ProductTelemetryName}_banner_clicked");
 
 			// record telemetry event on button clicked
-			if (buyScreen as IAbMessageBoxResultCommand is IAbMessageBoxResultCommand resultCommand)
+			if (buyScreen is IAbMessageBoxResultCommand resultCommand)
 			{
 				// ReSharper disable once ParameterHidesMember
 				resultCommand.ButtonClicked += (s, args) =>
