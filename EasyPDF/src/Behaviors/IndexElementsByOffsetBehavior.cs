@@ -72,7 +72,7 @@ namespace EasyPDF.Behaviors
         /// </summary>
         private void OnLayoutUpdated(object sender, EventArgs e)
         {
-            var indexables = TreeHelper.FindVisualChildren<UIElement>(AssociatedObject)
+            var indexables = AssociatedObject.FindVisualChildren<UIElement>()
                 .Where(elem => !string.IsNullOrEmpty(GetIndexGroup(elem))).OrderBy(GetOffset)
                 .ToList();
 

@@ -40,7 +40,7 @@ namespace EasyPDF.Behaviors
                 return;
             }
 
-            var headers = TreeHelper.FindVisualChildren<HeaderedContentControl>(AssociatedObject).Select(hcc => (UIElement) hcc.Header)
+            var headers = AssociatedObject.FindVisualChildren<HeaderedContentControl>().Select(hcc => (UIElement) hcc.Header)
                 .OrderBy(GetYOffset).ToList();
 
             UIElement nextHeader = null;
@@ -104,7 +104,7 @@ namespace EasyPDF.Behaviors
         {
             var minOffset = double.MaxValue;
             T firstItem = default;
-            foreach (var item in TreeHelper.FindVisualChildren<T>(AssociatedObject))
+            foreach (var item in AssociatedObject.FindVisualChildren<T>())
             {
                 var offset = GetYOffset(item) + item.DesiredSize.Height;
                 if (offset < 0 || Math.Abs(offset) > Math.Abs(minOffset))

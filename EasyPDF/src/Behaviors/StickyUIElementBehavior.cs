@@ -52,7 +52,7 @@ namespace EasyPDF.Behaviors
 
         private void OnLayoutUpdated(object sender, EventArgs e)
         {
-            var elements = TreeHelper.FindVisualChildren<FrameworkElement>(AssociatedObject)
+            var elements = AssociatedObject.FindVisualChildren<FrameworkElement>()
                 .Where(elem => elem.Visibility == Visibility.Visible && GetKeepVisibleWithinParent(elem) && elem.VerticalAlignment == VerticalAlignment.Bottom).OrderBy(GetElementBottomY)
                 .ToList();
 

@@ -51,7 +51,7 @@ namespace EasyPDF.Services
                 }
                 else if (!allowed)
                 {
-                    UserPromptServiceHelper.ShowAlertFromResource(UserPromptService, ".DuplicateImport", null, doc.DisplayName);
+                    UserPromptService.ShowAlertFromResource(".DuplicateImport", null, doc.DisplayName);
                 }
                 // Any existing duplicate, restored or not, is brought into view.
                 if (doc is IRevealable revealable)

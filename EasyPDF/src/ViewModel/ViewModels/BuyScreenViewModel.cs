@@ -63,8 +63,8 @@ namespace EasyPDF.ViewModel.ViewModels
             BuyButtonBackgroundNormalBrush = new SolidColorBrush(baseColor);
             // Hover and pressed shades keep the hue and alpha, scale the third component to 90%
             // and, for pressed, the second by 1.1.
-            BuyButtonBackgroundHoverBrush = new SolidColorBrush(ColorHelper.ModifyHSVA(baseColor, 0, 1, .9, 1));
-            BuyButtonBackgroundPressedBrush = new SolidColorBrush(ColorHelper.ModifyHSVA(baseColor, 0, 1.1, .9, 1));
+            BuyButtonBackgroundHoverBrush = new SolidColorBrush(baseColor.ModifyHSVA(0, 1, .9, 1));
+            BuyButtonBackgroundPressedBrush = new SolidColorBrush(baseColor.ModifyHSVA(0, 1.1, .9, 1));
             CloseButtonBrush = new SolidColorBrush(baseColor);
 
             // The handler is never removed here, so the language object keeps this instance alive

@@ -173,9 +173,8 @@ namespace EasyPDF.ViewModel.ViewModels
             // images; the user prompt is skipped otherwise because && short-circuits.
             bool doAutoMerge = (fileNames.Count(fn => fn.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase)) >= 2
                                || (fileNames.Count() > fileNames.Count(fn => fn.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase)) && fileNames.Count(fn => fn.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase)) > 0))
-                               && (await UserPromptServiceHelper.AskUserToConfirmFromResource
-                                       (_userPromptService,
-                                        ".AutoMergeOnBatchImport",
+                               && (await _userPromptService.AskUserToConfirmFromResource
+                                       (".AutoMergeOnBatchImport",
                                         false,
                                         () => _appSettings.AutoMergeOnBatchImport,
                                         () => _appSettings.AutoMergeOnBatchImportDSA)
@@ -285,9 +284,8 @@ namespace EasyPDF.ViewModel.ViewModels
 
         private async Task HandlePageDrop(IDropInfo dropInfo)
         {
-            if ((await UserPromptServiceHelper.AskUserToConfirmFromResource
-                     (_userPromptService,
-                      ".CreateDocumentOnPoolDrop",
+            if ((await _userPromptService.AskUserToConfirmFromResource
+                     (".CreateDocumentOnPoolDrop",
                       false,
                       () => _appSettings.CreateDocumentOnPoolDrop,
                       () => _appSettings.CreateDocumentOnPoolDropDSA)
@@ -311,8 +309,8 @@ namespace EasyPDF.ViewModel.ViewModels
                     // SettingsChanged is published so other views refresh.
                     if (!_appSettings.AutoLockImportedDocumentsDSA)
                     {
-                        await UserPromptServiceHelper.AskUserToConfirmFromResource
-                            (_userPromptService, ".AutoLock", false, () => _appSettings.AutoLockImportedDocuments);
+                        await _userPromptService.AskUserToConfirmFromResource
+                            (".AutoLock", false, () => _appSettings.AutoLockImportedDocuments);
                         _appSettings.AutoLockImportedDocumentsDSA = true;
                         _appSettings.Save();
                         _messageHub.Publish(new SettingsChanged());
@@ -359,8 +357,8 @@ namespace EasyPDF.ViewModel.ViewModels
             }
 
             _telemetryDataCollector.RecordExceptionEvent(ex, true);
-            UserPromptServiceHelper.ShowAlertFromResource
-                (_userPromptService, baseResource, null, Path.GetFileName(fileName), ex.Message);
+            _userPromptService.ShowAlertFromResource
+                (baseResource, null, Path.GetFileName(fileName), ex.Message);
         }
 
         private void TryImportDocumentWithPassword(string fileName)

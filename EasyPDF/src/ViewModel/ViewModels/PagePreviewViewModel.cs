@@ -303,7 +303,7 @@ namespace EasyPDF.ViewModel.ViewModels
 				// ExportPageToImage takes a zero-based page index.
 				if (!ImageExporter.ExportPageToImage(_log, _pageRenderer, file, Document, CurrentPageNo - 1))
 				{
-					UserPromptServiceHelper.ShowAlertFromResource(_userPromptService, ".ExportImage.UnknownError");
+					_userPromptService.ShowAlertFromResource(".ExportImage.UnknownError");
 				}
 			}
 		}
@@ -347,8 +347,7 @@ namespace EasyPDF.ViewModel.ViewModels
 				// The alert text tells a missing file apart from any other render error; its
 				// callback closes the preview.
 				string promptResKey = File.Exists(filePath) ? ".PagePreview.UnknownError" : ".PagePreview.FileNotFound";
-				UserPromptServiceHelper.ShowAlertFromResource(
-					_userPromptService,
+				_userPromptService.ShowAlertFromResource(
 					promptResKey,
 					() => ClosePreviewCommand.Execute(null),
 					filePath,
