@@ -82,7 +82,7 @@ namespace EasyPDF.Helpers
             {
             }
 
-            string fs = format.Substring(2);
+            string fs = format.Substring(fmt.Length);
             if (string.IsNullOrEmpty(fs))
             {
                 // With no digit given, only MB and larger get two decimals; B and KB get none, so

@@ -67,13 +67,11 @@ namespace EasyPDF.Services
             PageDeletionHistory history = GetPageDeletionHistory(document);
 
             PageDeletionSnapshot snapshot = new();
-            int indexInDoc;
             // All indices are captured before any page is removed, so each index is the page's
             // position in the untouched list.
             foreach (var page in selectedPagesCopy)
             {
-                indexInDoc = document.Pages.IndexOf(page);
-                snapshot.Add(indexInDoc, page);
+                snapshot.Add(document.Pages.IndexOf(page), page);
             }
 
             foreach (var page in selectedPagesCopy)
